@@ -1,0 +1,12 @@
+using System;
+
+namespace UseFullFunctions.Engines.BinaryMapper
+{
+    public class ArrayFiller : IEnumerableFiller<Array>
+    {
+        public Array FillEnumerable(Array enumerable, object[] data)
+        {
+            return data;
+        }
+    }
+}
