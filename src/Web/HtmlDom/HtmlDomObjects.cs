@@ -99,8 +99,8 @@ namespace UseFullFunctions.Web.HtmlDom {
         foreach (HtmlDomElement ele in doc.Elements) Elements.Add(ele);
         // Shifts every moved element and all its descendants by this element's level plus one;
         // with IndentLevel 2, a parsed child at level 0 moves to 3 and its own child at level 1
-        // moves to 4.
-        Elements.AddIndentLevel(IndentLevel + 1);
+        // moves to 4. A document's children are the top level, so they are shifted by its level.
+        Elements.AddIndentLevel(this is HtmlDomDocument ? IndentLevel : IndentLevel + 1);
 
         // Errors are replaced, not accumulated, so only the most recent assignment's errors
         // remain.
