@@ -118,6 +118,7 @@ namespace UseFullFunctions.Engines.ServerClient.AutoSync
                 var u = new SyncMessage();
                 u.ClientData.SetSerializeAble(smd);
                 u.Type = SyncMessageType.SingleDatasetChanged;
+                this.Manager.Send(u);
             }
         }
 
