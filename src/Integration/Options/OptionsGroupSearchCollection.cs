@@ -60,7 +60,7 @@ namespace UseFullFunctions.Integration.Options
             // A group counts as having the attribute when FindName returns anything non-null. The
             // attribute's value is not looked at, so any value keeps the group when include is
             // true.
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name) != null);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name) != null);
             return this;
         }
         /// <summary>
@@ -78,7 +78,7 @@ namespace UseFullFunctions.Integration.Options
             // ?. gives null when the group has no attribute of that name, and null == valueText is
             // false for a non-null valueText. Such a group therefore counts as not matching: it is
             // removed when include is true and kept when include is false.
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>
@@ -94,7 +94,7 @@ namespace UseFullFunctions.Integration.Options
             // equals this string exactly, so a stored attribute with a different text form of the
             // same number does not match.
             string valueText = new OptionsKey(name, value).ValueText;
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>
@@ -110,7 +110,7 @@ namespace UseFullFunctions.Integration.Options
             // resolution. To reach another numeric overload, pass a typed variable, a cast or a
             // suffix such as 5L.
             string valueText = new OptionsKey(name, value).ValueText;
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>
@@ -126,7 +126,7 @@ namespace UseFullFunctions.Integration.Options
             // same as in the other overloads; only the OptionsKey constructor that produces the
             // text differs.
             string valueText = new OptionsKey(name, value).ValueText;
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>
@@ -141,7 +141,7 @@ namespace UseFullFunctions.Integration.Options
             // There is no implicit conversion between sbyte and byte, so a signed byte argument
             // always lands here and never in the byte overload.
             string valueText = new OptionsKey(name, value).ValueText;
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>
@@ -156,7 +156,7 @@ namespace UseFullFunctions.Integration.Options
             // A char argument does not come here even though char converts implicitly to ushort,
             // because the exact char overload is the better match.
             string valueText = new OptionsKey(name, value).ValueText;
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>
@@ -170,7 +170,7 @@ namespace UseFullFunctions.Integration.Options
         {
             // A uint literal needs the U suffix, as in 7U; a plain 7 goes to the int overload.
             string valueText = new OptionsKey(name, value).ValueText;
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>
@@ -185,7 +185,7 @@ namespace UseFullFunctions.Integration.Options
             // Reached by ulong values and UL-suffixed literals. Values above long's range can only
             // be searched through this overload.
             string valueText = new OptionsKey(name, value).ValueText;
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>
@@ -200,7 +200,7 @@ namespace UseFullFunctions.Integration.Options
             // A float literal needs the F suffix, as in 1.5F; a plain 1.5 is a double and goes to
             // the double overload.
             string valueText = new OptionsKey(name, value).ValueText;
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>
@@ -215,7 +215,7 @@ namespace UseFullFunctions.Integration.Options
             // Floating values are compared as text, not with a numeric tolerance. A match needs
             // the stored ValueText to be exactly the text this OptionsKey produces.
             string valueText = new OptionsKey(name, value).ValueText;
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>
@@ -230,7 +230,7 @@ namespace UseFullFunctions.Integration.Options
             // Decimal literals need the M suffix, as in 2.50M. The text compared is whatever this
             // OptionsKey yields for that decimal, and it is compared exactly.
             string valueText = new OptionsKey(name, value).ValueText;
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>
@@ -245,7 +245,7 @@ namespace UseFullFunctions.Integration.Options
             // A single-character argument such as 'x' binds here rather than to the string
             // overload, so it is converted through the char form of OptionsKey.
             string valueText = new OptionsKey(name, value).ValueText;
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>
@@ -261,7 +261,7 @@ namespace UseFullFunctions.Integration.Options
             // specific than object. The byte[] overload is not a candidate there, since it takes
             // four arguments.
             string valueText = new OptionsKey(name, value).ValueText;
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>
@@ -277,7 +277,7 @@ namespace UseFullFunctions.Integration.Options
             // such as bool. How the boxed value becomes text is left entirely to this OptionsKey
             // constructor.
             string valueText = new OptionsKey(name, enumValue).ValueText;
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>
@@ -292,7 +292,7 @@ namespace UseFullFunctions.Integration.Options
             // The option goes into the OptionsKey together with the bytes, so the text compared is
             // the one produced for that option. The bytes themselves are never compared directly.
             string valueText = new OptionsKey(name, value, option).ValueText;
-            Groups.RemoveAll(og => include ^ og.Attributes.FindName(name)?.ValueText == valueText);
+            Groups.RemoveAll(og => include ^ og.Attributes?.FindName(name)?.ValueText == valueText);
             return this;
         }
         /// <summary>

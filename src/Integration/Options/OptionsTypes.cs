@@ -258,8 +258,8 @@ namespace UseFullFunctions.Integration.Options
                     if (source[i] == '"' && source[i - 1] != '\\')
                         break;
                 i++;
-                name = StringFormatter.ResolveValidationName(source.Remove(i));
-                source = source.Substring(i);
+                name = StringFormatter.ResolveValidationName(source.Substring(0, i));
+                source = source.Substring(Math.Min(i + 1, source.Length));
             }
             else
             {
