@@ -54,6 +54,7 @@ namespace UseFullFunctions.Console.Sounds
             List<Tact> t = Play.Tacts;
             Tact = NoteIndex = Note = 0;
 
+            startTime = Environment.TickCount;
             UpdateScreen();
 
             for (int i = 0; i < t.Count; i++)
@@ -78,7 +79,7 @@ namespace UseFullFunctions.Console.Sounds
         }
 
         /// <summary>
-        /// Tick count taken when wave playback starts; the elapsed time on screen is measured from
+        /// Tick count taken when playback starts; the elapsed time on screen is measured from
         /// it.
         /// </summary>
         private int startTime;
