@@ -96,6 +96,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
             ExecuteDrawing.Start();
             // Start rendering loop
             Display.RunApplication();
+            // The window is closed: free the manager and everything it holds here, not later on
+            // the finalizer thread.
+            Manager.Dispose();
         }
         /// <summary>
         /// Stop and close the rendering process

@@ -92,7 +92,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
     }
     class SwipeStyleSetter : NormalCellSetter
     {
-        public new object SetData(string prefix, OptionsSearchCollection group, object data)
+        public override object SetData(string prefix, OptionsSearchCollection group, object data)
         {
             // Assumes data is a SwipeStyle; any other object leaves s null and the next line
             // throws.

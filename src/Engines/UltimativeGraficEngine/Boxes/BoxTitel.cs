@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Drawing;
 using UseFullFunctions.Engines.UltimativeGraficEngine.Graphic;
+using UseFullFunctions.Engines.UltimativeGraficEngine.Boxes.Events;
 using UseFullFunctions.Maths.Vector;
 using Graphics = UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.Graphics;
 

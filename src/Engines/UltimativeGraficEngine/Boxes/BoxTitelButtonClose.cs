@@ -1,6 +1,7 @@
 using UseFullFunctions.Maths.Vector;
 using System.Drawing;
 using UseFullFunctions.Engines.UltimativeGraficEngine.Graphic;
+using UseFullFunctions.Engines.UltimativeGraficEngine.Boxes.Events;
 
 namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
 {

@@ -70,6 +70,12 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic
 		/// <returns>the Brush-Object</returns>
 		public abstract Brush CreateBrush(Color color);
 		/// <summary>
+		/// Create an Brush-Object that fills with an image (Texture)
+		/// </summary>
+		/// <param name="image">the image of the brush</param>
+		/// <returns>the Brush-Object</returns>
+		public abstract Brush CreateBrush(Image image);
+		/// <summary>
 		/// Create an Pen-Objekt (Line-Colors)
 		/// </summary>
 		/// <param name="color">The Color of the Pen</param>
@@ -216,8 +222,8 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic
 		internal void DisposeWorkerStop()
 		{
 			// Only pauses the callback; the timer itself is not disposed and a check already
-			// running still finishes.
-			this.timer.Change(Timeout.Infinite, Timeout.Infinite);
+			// running still finishes. Without Render.AutoDispose the timer was never started.
+			this.timer?.Change(Timeout.Infinite, Timeout.Infinite);
 		}
 
 

@@ -33,7 +33,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic
 
         public class ImageSetter : NormalCellSetter
         {
-            public object SetData(string prefix, OptionsSearchCollection group, object data)
+            public override object SetData(string prefix, OptionsSearchCollection group, object data)
             {
                 OptionsKey key;
                 // A "Pin" key takes precedence over "Path". With neither present, null is

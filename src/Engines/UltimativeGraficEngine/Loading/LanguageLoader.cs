@@ -40,7 +40,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Loading
             }
             return done;
         }
-        private SmartPin CreateSmartPin(string pin)
+        internal static SmartPin CreateSmartPin(string pin)
         {
             string[] split = pin.Split(new char[] { ',', ';' });
             if (split.Length == 1) return new SmartPin(ulong.Parse(split[0]));

@@ -133,7 +133,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
 
         public class ListContentSetter : NormalCellSetter
         {
-            public object SetData(string prefix, OptionsSearchCollection group, object data)
+            public override object SetData(string prefix, OptionsSearchCollection group, object data)
             {
                 // The object passed in must be a ListContent; any other type makes this cast
                 // throw.

@@ -1,10 +1,11 @@
+using System.Drawing;
+
 namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
 {
     using UseFullFunctions.Engines.UltimativeGraficEngine.Graphic;
     using UseFullFunctions.Engines.UltimativeGraficEngine.Loading;
     using UseFullFunctions.Maths.Vector;
     using System;
-    using System.Drawing;
     using Graphics = UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.Graphics;
 
     /// <summary>

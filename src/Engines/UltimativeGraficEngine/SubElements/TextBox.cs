@@ -35,7 +35,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
         /// <param name="Text">Der eigentliche Text der Box</param>
         /// <param name="Location">Die Position innerhalb des Container</param>
         /// <param name="Size">Die MaximalGröße des Elements</param>
-        public TextBox(string Text, PointF Location, SizeF Size, U.Cell Owner)
+        public TextBox(string Text, PointF Location, SizeF Size, Cell Owner)
         {
             this.Location = Location;
             this.Size = Size;
@@ -76,7 +76,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
             DefaultStyleProfile.TextEditFont.Clone(Font);
         }
 
-        public TextBox(string Text, PointF Location, SizeF Size, U.Cell Owner, CheckValidChar checkValidChar)
+        public TextBox(string Text, PointF Location, SizeF Size, Cell Owner, CheckValidChar checkValidChar)
             : this(Text, Location, Size, Owner)
         {
             CheckValidChar += checkValidChar;
@@ -305,7 +305,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
         /// Verweist auf den Besitzer
         /// </summary>
         [NormalCellOwnerField]
-        public U.Cell Owner { get; internal set; }
+        public Cell Owner { get; internal set; }
         public bool EditMode
         {
             get { return editMode; }

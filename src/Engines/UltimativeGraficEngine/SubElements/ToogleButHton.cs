@@ -246,7 +246,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
         {
             static Predicate<UseFullFunctions.Integration.Options.OptionsStreamPart> cp = (osp) => (osp as OptionsKey).Name.StartsWith("Text") &&
                                         !(osp as OptionsKey).Name.StartsWith("TextPin");
-            public object SetData(string prefix, OptionsSearchCollection group, object data)
+            public override object SetData(string prefix, OptionsSearchCollection group, object data)
             {
                 List<string> smartPins = (List<string>)data;
                 var subGroup = group.GetSearch().Filter(cp, true);
@@ -270,7 +270,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
             /// Picks up every key beginning with "TextPin" and turns each into a SmartPin.
             /// </summary>
             static Predicate<OptionsStreamPart> cp = (osp) => (osp as OptionsKey).Name.StartsWith("TextPin");
-            public object SetData(string prefix, OptionsSearchCollection group, object data)
+            public override object SetData(string prefix, OptionsSearchCollection group, object data)
             {
                 List<SmartPin> smartPins = (List<SmartPin>)data;
                 var subGroup = group.GetSearch().Filter(cp, true);

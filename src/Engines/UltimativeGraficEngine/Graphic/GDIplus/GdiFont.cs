@@ -14,7 +14,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
 
         public override float Height
         {
-            get { return font.Height; }
+            get { RefreshRessources(); return font.Height; }
         }
 
         public override string Name

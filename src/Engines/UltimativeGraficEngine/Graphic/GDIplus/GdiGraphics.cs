@@ -144,14 +144,20 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
                 throw new ArgumentNullException("font");
             font.BeginDraw();
             // The layout box has no practical limit, so the text is measured without wrapping into
-            // that area.
-            var p = graphics.MeasureCharacterRanges(s, (font as GdiFont).font, new RectangleF(0, 0, Single.MaxValue, Single.MaxValue), StringFormat.GenericDefault);
+            // that area. Each character is one measured range; GDI+ takes at most 32 ranges a call.
+            var p = new System.Collections.Generic.List<Region>();
+            for (int start = 0; start < s.Length; start += 32)
+            {
+                var format = new StringFormat(StringFormat.GenericDefault);
+                format.SetMeasurableCharacterRanges(Enumerable.Range(start, Math.Min(32, s.Length - start)).Select(c => new CharacterRange(c, 1)).ToArray());
+                p.AddRange(graphics.MeasureCharacterRanges(s, (font as GdiFont).font, new RectangleF(0, 0, Single.MaxValue, Single.MaxValue), format));
+            }
             font.EndDraw();
-            TextInfo[] r = new TextInfo[p.Length];
+            TextInfo[] r = new TextInfo[p.Count];
             int lineIndex = 0;
             float oldTop = 0;
             float totalWidth = 0;
-            for (int i = 0; i < p.Length; i++)
+            for (int i = 0; i < p.Count; i++)
             {
                 // A character is taken to start a new line when its top is lower than the previous
                 // top. Line indices start at 0.
@@ -172,6 +178,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
                 inf.Text = s[i];
                 inf.TotalWidth = totalWidth;
                 inf.Width = rect.Width;
+                r[i] = inf;
             }
             return r;
         }

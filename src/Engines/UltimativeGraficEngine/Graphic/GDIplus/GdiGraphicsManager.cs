@@ -89,6 +89,10 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
         {
             return new GdiBrush(this) { brush = new SolidBrush(color) };
         }
+        public override Brush CreateBrush(Engines.UltimativeGraficEngine.Graphic.Image image)
+        {
+            return new GdiBrush(this) { brush = new TextureBrush((image as GdiImage).image) };
+        }
         public override Pen CreatePen(Color color, float width)
         {
             return new GdiPen(this) { pen = new System.Drawing.Pen(color, width) };

@@ -6,6 +6,11 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
     public class GdiPen : Pen
     {
         public System.Drawing.Pen pen;
+        /// <summary>
+        /// Kept on Dispose, so RefreshRessources can rebuild the native pen.
+        /// </summary>
+        private Color color;
+        private float width;
 
         public GdiPen(GraphicsManager manager) : base(manager)
         {
@@ -14,7 +19,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
 
         public override float Width
         {
-            get { return pen.Width; }
+            get { RefreshRessources(); return pen.Width; }
         }
 
         protected override bool SupportGraphicsId(string id)
@@ -25,16 +30,28 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
         public override void Dispose()
         {
             base.Dispose();
+            color = pen.Color;
+            width = pen.Width;
             // Each clone owns its own native pen, so disposing one leaves the others usable.
             pen.Dispose();
         }
 
         public override object Clone()
         {
+            // A pen the dispose worker freed (like the never drawn templates) is rebuilt first.
+            RefreshRessources();
             return new GdiPen(Manager)
             {
                 pen = (System.Drawing.Pen)this.pen.Clone()
             };
+        }
+
+        public override bool RefreshRessources()
+        {
+            if (!base.RefreshRessources())
+                return false;
+            pen = new System.Drawing.Pen(color, width);
+            return true;
         }
     }
 }
