@@ -67,12 +67,12 @@ namespace UseFullFunctions.Maths {
     ///<summary>Rotates the Graphic Object.</summary>
     ///<param name="g">Gra</param>
     ///<param name="angle">Angle</param>
-    public static void RotateX(this Graphics g, float angle) { g.ScaleTransform(1, (float)Math.Cos(angle / Math.PI)); }
+    public static void RotateX(this Graphics g, float angle) { g.ScaleTransform(1, (float)Math.Cos(angle * Math.PI / 180)); }
 
     ///<summary>Rotates the Graphic Object.</summary>
     ///<param name="g">Gra</param>
     ///<param name="angle">Angle</param>
-    public static void RotateY(this Graphics g, float angle) { g.ScaleTransform((float)Math.Cos(angle / Math.PI), 1); }
+    public static void RotateY(this Graphics g, float angle) { g.ScaleTransform((float)Math.Cos(angle * Math.PI / 180), 1); }
 
     ///<summary>Rotates the Graphic Object.</summary>
     ///<param name="g">Gra</param>
@@ -84,7 +84,7 @@ namespace UseFullFunctions.Maths {
     ///<param name="angleX">AngleX</param>
     ///<param name="angleY">AngleY</param>
     ///<param name="angleZ">AngleZ</param>
-    public static void Rotate(this Graphics g, float angleX, float angleY, float angleZ) { g.ScaleTransform((float)Math.Cos(angleY / Math.PI), (float)Math.Cos(angleX / Math.PI)); g.RotateTransform(angleZ); }
+    public static void Rotate(this Graphics g, float angleX, float angleY, float angleZ) { g.ScaleTransform((float)Math.Cos(angleY * Math.PI / 180), (float)Math.Cos(angleX * Math.PI / 180)); g.RotateTransform(angleZ); }
 
     ///<summary>Computes a scale factor.</summary>
     ///<param name="g">this Graphics</param>

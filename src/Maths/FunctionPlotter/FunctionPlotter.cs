@@ -107,9 +107,6 @@ namespace UseFullFunctions.Maths.FunctionPlotter {
       // repaint.
       painting = true;
       base.OnPaint(e);
-      // Everything after this runs only while a debugger is attached.
-      if (!Debugger.IsAttached)
-        return;
 
 
       e.Graphics.FillRectangle(Brushes.White, new Rectangle(0, 0, this.Width, this.Height));
@@ -118,8 +115,8 @@ namespace UseFullFunctions.Maths.FunctionPlotter {
       AxisOptimizer.Optimize(xAxis, true);
       AxisOptimizer.Optimize(yAxis, false);
 
-      yAxis.Paint(this, e.Graphics, this.Size, Offx, Offy, false, ValueConverterX);
-      xAxis.Paint(this, e.Graphics, this.Size, Offy, Offx, true, ValueConverterY);
+      yAxis.Paint(this, e.Graphics, this.Size, Offx, Offy, false, ValueConverterY);
+      xAxis.Paint(this, e.Graphics, this.Size, Offy, Offx, true, ValueConverterX);
 
       Curves.Draw(this, e.Graphics, this.xAxis, this.yAxis, Size, Offx, Offy, CurveDrawMode);
 

@@ -25,8 +25,8 @@ namespace UseFullFunctions.Maths.FunctionPlotter.SpecialCurveContent {
     /// offsets.
     /// </summary>
     public void ComputeCoordinates(PointF point, out double x, out double y) {
-      x = X.recomp(point.X, TargetSize.Width) - OffsetX;
-      y = Y.recomp(point.Y, TargetSize.Height) - OffsetY;
+      x = (X.recomp(point.X, TargetSize.Width) - OffsetX) * (X.Inverted ? 1 : -1);
+      y = (Y.recomp(point.Y, TargetSize.Height) - OffsetY) * (Y.Inverted ? 1 : -1);
     }
 
     internal DrawParameters() { }
