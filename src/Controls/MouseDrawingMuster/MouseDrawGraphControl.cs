@@ -515,4 +515,42 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
 			return rsm;
 		}
 	}
+
+	/// <summary>
+	/// Feeds mouse strokes to its recognizer: mouse down starts a new Pattern, moving with a button
+	/// held adds a node once the point lies MinDistance from the last one, mouse up recognises the
+	/// stroke against CheckPatterns (the Create* samples when empty) and repaints with Draw.
+	/// </summary>
+	public class MouseDrawGraphControl : UserControl
+	{
+		public MainRecognizer Recognizer = new MainRecognizer();
+
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			base.OnMouseDown(e);
+			Recognizer.Pattern.Reset();
+		}
+
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove(e);
+			if (e.Button != MouseButtons.None && Recognizer.Pattern.AddTensity(e.Location) >= 1)
+				Recognizer.AddNode(e.Location);
+		}
+
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			if (Recognizer.CheckPatterns.Count == 0)
+				Recognizer.CheckPatterns.AddRange(new[] { Graph.CreateSquare(), Graph.CreateTri(), Graph.CreateM(), Graph.CreateBlitz() });
+			Recognizer.ProcessData();
+			Invalidate();
+		}
+
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			base.OnPaint(e);
+			Recognizer.Draw(e.Graphics);
+		}
+	}
 }
