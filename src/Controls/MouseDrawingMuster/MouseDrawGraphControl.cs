@@ -538,13 +538,16 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
 				Recognizer.AddNode(e.Location);
 		}
 
+		/// <summary>
+		/// Recognises the stroke before raising MouseUp, so its handlers read the new Matching.
+		/// </summary>
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
-			base.OnMouseUp(e);
 			if (Recognizer.CheckPatterns.Count == 0)
 				Recognizer.CheckPatterns.AddRange(new[] { Graph.CreateSquare(), Graph.CreateTri(), Graph.CreateM(), Graph.CreateBlitz() });
 			Recognizer.ProcessData();
 			Invalidate();
+			base.OnMouseUp(e);
 		}
 
 		protected override void OnPaint(PaintEventArgs e)
