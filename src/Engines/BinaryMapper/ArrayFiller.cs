@@ -6,7 +6,8 @@ namespace UseFullFunctions.Engines.BinaryMapper
     {
         public Array FillEnumerable(Array enumerable, object[] data)
         {
-            return data;
+            Array.Copy(data, enumerable, data.Length);
+            return enumerable;
         }
     }
 }

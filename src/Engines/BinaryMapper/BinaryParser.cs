@@ -28,8 +28,8 @@ namespace UseFullFunctions.Engines.BinaryMapper
 
             //Enumerable fillers
             EnumerableFiller = new Dictionary<Type, Type>();
-            EnumerableFiller.Add(typeof(IList), typeof(IListFiller));
             EnumerableFiller.Add(typeof(Array), typeof(ArrayFiller));
+            EnumerableFiller.Add(typeof(IList), typeof(IListFiller));
             EnumerableFiller.Add(typeof(IDictionary), typeof(IDictionaryFiller));
         }
 

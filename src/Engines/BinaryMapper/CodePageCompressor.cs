@@ -177,7 +177,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
                 var num = i < text.Length ? this.CodePage.IndexOf(text[i]) + 1 : CodePageCompressor.ENDCHARNUM; // get codepage position (null is end of string)
                 for (int x = 0; x < ubits; x++)
                 {
-                    int bit = num & 1; // get lowest bit
+                    int bit = (num >> x) & 1; // get bit x
                     bit <<= shift; // shift to bit to save in 
                     b |= (byte)bit; // write bit
                     shift++;
@@ -202,8 +202,8 @@ namespace UseFullFunctions.Engines.BinaryMapper
 
             String rvalue = "";
 
-            // The first byte is read before decoding starts, and each later byte is read as soon
-            // as the current one is used up.
+            // The first byte is read before decoding starts, and each later byte only when its
+            // first bit is needed, so no byte past the string is read.
             var b = reader.ReadByte();
             int shift = 0;
             var ubits = this.UsedBits; // total number of bits used to save a string position
@@ -213,16 +213,16 @@ namespace UseFullFunctions.Engines.BinaryMapper
                 int mul = 1;
                 for (int i = 0; i < ubits; i++)
                 {
-                    // Bits are taken from each byte starting at bit 0.
-                    var c = 1 << shift; // gets the value which indicates the bit to read
-                    if ((b & c) != 0) // reads the current bit
-                        num = num | mul; // if the bit is true the bit is saved
-                    shift++;
                     if (shift == 8)
                     {
                         shift = 0;
                         b = reader.ReadByte();
                     }
+                    // Bits are taken from each byte starting at bit 0.
+                    var c = 1 << shift; // gets the value which indicates the bit to read
+                    if ((b & c) != 0) // reads the current bit
+                        num = num | mul; // if the bit is true the bit is saved
+                    shift++;
                     // The value is built from its lowest bit upward: with 3 bits and bits read as
                     // 1, 0, 1, num becomes 1 + 4 = 5.
                     mul = mul << 1; // shift the unit

@@ -275,7 +275,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
                 }
                 else
                 {
-                    MultipleIndex = cont.MultipleIndex = ++p.MultipleCount - 1;
+                    MultipleIndex = cont.MultipleIndex = p.UsedValueClasses.IndexOf(cont);
                     cont.ContentDescription |= ValueTypeDescription.MultipleObjectUse;
                     cont.MultipleSource = true;
                 }
@@ -296,25 +296,37 @@ namespace UseFullFunctions.Engines.BinaryMapper
 
             int startindex = 0;
             int lastend = 0;
+            int depth = 0;
             string result = "";
 
-            while ((startindex = longtypename.IndexOf("[[", startindex)) != -1)
+            // Each generic argument stands in its own brackets at depth 2 and may hold brackets itself
+            for (int i = 0; i < longtypename.Length; i++)
             {
-                int endindex = longtypename.IndexOf("]]", startindex);
-                result += longtypename.Remove(startindex + 2);
-                result += CompressTypeName(p, longtypename.Substring(startindex + 2, endindex - startindex - 2));
-                startindex = lastend = endindex;
+                if (longtypename[i] == '[' && ++depth == 2)
+                    startindex = i + 1;
+                else if (longtypename[i] == ']' && --depth == 1)
+                {
+                    result += longtypename.Substring(lastend, startindex - lastend);
+                    result += CompressTypeName(p, longtypename.Substring(startindex, i - startindex));
+                    lastend = i;
+                }
             }
             result += longtypename.Substring(lastend);
 
             return result;
         }
+        private static System.Type ExpandTypeName(BinaryParser p, string typename)
+        {
+            // A name without assembly is looked up in the AlwaysLoadedAssembys, where CompressTypeName left it out
+            return System.Type.GetType(typename, null, (a, n, i) => a != null ? a.GetType(n, false, i) : AppDomain.CurrentDomain.GetAssemblies()
+                .Where((asm) => p.AlwaysLoadedAssembys.Contains(asm.GetName().Name)).Select((asm) => asm.GetType(n, false, i)).FirstOrDefault((t) => t != null), true);
+        }
 
         internal void SaveValue(BinaryParser p, object value)
         {
-            Type = value.GetType();
-            TypeName = CompressTypeName(p, Type.AssemblyQualifiedName);
-            CheckCreation();
+            Type = value?.GetType();
+            TypeName = value == null ? null : CompressTypeName(p, Type.AssemblyQualifiedName);
+            if (value != null) CheckCreation();
             Value = value;
             contentContainers.Clear();
             ContentDescription = ValueTypeDescription.EmptyObject;
@@ -333,10 +345,8 @@ namespace UseFullFunctions.Engines.BinaryMapper
         }
         internal void ValidateSerialisation(BinaryParser p)
         {
-            if (MustSaveType)
-            {
-                SetType(p);
-            }
+            // Fixed types are listed too: the loader looks up their index by name
+            SetType(p);
 
             if (ContentDescription.HasFlag(ValueTypeDescription.SerializeAble))
             {
@@ -406,15 +416,16 @@ namespace UseFullFunctions.Engines.BinaryMapper
         }
         private void SaveHeader(BinaryParser p, BinaryWriter w)
         {
+            // The key comes first, so that the loader finds a [FixedType] member before it would read the type index
+            SaveString(p, w, Key);
+
+            w.Write((byte)ContentDescription);
+
             if (MustSaveType)
             {
                 SetType(p);
                 w.Write(TypeIndex);
             }
-
-            SaveString(p, w, Key);
-
-            w.Write((byte)ContentDescription);
         }
         private void SaveAsLoadSaveAble(BinaryParser p, BinaryWriter w)
         {
@@ -458,7 +469,8 @@ namespace UseFullFunctions.Engines.BinaryMapper
         }
         private void SaveMultiple(BinaryParser p, BinaryWriter w)
         {
-            w.WriteComp(MultipleIndex);
+            // The loader counts only the sources, in the order they stand in the stream
+            w.WriteComp(p.UsedValueClasses.Take(MultipleIndex).Count((c) => c.MultipleSource));
         }
 
         internal void SaveValueToStream(BinaryParser p, BinaryWriter w)
@@ -483,12 +495,12 @@ namespace UseFullFunctions.Engines.BinaryMapper
                 SaveAsLoadSaveAble(p, w);
             else if (ContentDescription.HasFlag(ValueTypeDescription.String))
                 SaveAsString(p, w);
-            else if (ContentDescription.HasFlag(ValueTypeDescription.Structure))
-                SaveAsStructure(p, w);
             else if (ContentDescription.HasFlag(ValueTypeDescription.SerializeAble))
             {
                 SaveAsSerializeAble(p, w);
             }
+            else if (ContentDescription.HasFlag(ValueTypeDescription.Structure))
+                SaveAsStructure(p, w);
             else
             {
                 SaveContent(p, w);
@@ -509,14 +521,14 @@ namespace UseFullFunctions.Engines.BinaryMapper
         }
         private void LoadHeader(BinaryParser p, BinaryReader r, bool includeType = true)
         {
-            if (MustSaveType)
-            {
-                TypeIndex = r.ReadInt32();
-            }
-
             Key = LoadString(p, r);
 
             ContentDescription = (ValueTypeDescription)r.ReadByte();
+
+            if (MustSaveType && includeType)
+            {
+                TypeIndex = r.ReadInt32();
+            }
         }
         internal static string LoadString(BinaryParser p, BinaryReader r)
         {
@@ -551,7 +563,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
         {
             MultipleIndex = r.ReadCompInt32();
 
-            if (p.UsedValueClasses.Count < MultipleIndex)
+            if (p.UsedValueClasses.Count <= MultipleIndex)
             {
                 p.UsedValueClasses.Add(this);
                 return (MultipleSource = true);
@@ -561,7 +573,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
         private void LoadAsLoadSaveAble(BinaryParser p, BinaryReader r)
         {
             byte[] bits = r.ReadBytes(r.ReadCompInt32());
-            System.Type t = System.Type.GetType(p.UsedTypes[TypeIndex]);
+            System.Type t = ExpandTypeName(p, p.UsedTypes[TypeIndex]);
             iLoadSaveAble ls = Activator.CreateInstance(t) as iLoadSaveAble;
             ls.Load(bits);
             Value = ls;
@@ -575,7 +587,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
             int size = r.ReadCompInt32();
             byte[] bits = r.ReadBytes(size);
             IntPtr Buffer = Marshal.AllocHGlobal(size);
-            Type t = Type.GetType(p.UsedTypes[TypeIndex]);
+            Type t = ExpandTypeName(p, p.UsedTypes[TypeIndex]);
             Marshal.Copy(bits, 0, Buffer, size);
             Value = Marshal.PtrToStructure(Buffer, t);
             Marshal.FreeHGlobal(Buffer);
@@ -606,7 +618,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
 
                 if (i < enumCount)
                 {
-                    cont.MustSaveType = cont.MustSaveClientEnumType;
+                    cont.MustSaveType = MustSaveClientEnumType;
 
                     if (!cont.MustSaveType)
                     {
@@ -653,6 +665,8 @@ namespace UseFullFunctions.Engines.BinaryMapper
                         cont.MustSaveClientEnumType = enumty == null;
                     }
                 }
+                if (cont.MustSaveType)
+                    cont.TypeIndex = r.ReadInt32();
 
                 cont.LoadValueFromStream(p, r, false);
                 contentContainers.Add(cont);
@@ -666,14 +680,14 @@ namespace UseFullFunctions.Engines.BinaryMapper
 
             InitialContentLengths();
 
-            TypeName = p.UsedTypes[TypeIndex];
-
-            Type = Type.GetType(TypeName, true);
-
             if (ContentDescription.HasFlag(ValueTypeDescription.Null))
             {
                 return;
             }
+
+            TypeName = p.UsedTypes[TypeIndex];
+
+            Type = ExpandTypeName(p, TypeName);
 
             if (ContentDescription.HasFlag(ValueTypeDescription.MultipleObjectUse))
                 if (!LoadMultipleUse(p, r))
@@ -684,10 +698,10 @@ namespace UseFullFunctions.Engines.BinaryMapper
                 LoadAsLoadSaveAble(p, r);
             else if (ContentDescription.HasFlag(ValueTypeDescription.String))
                 LoadAsString(p, r);
-            else if (ContentDescription.HasFlag(ValueTypeDescription.Structure))
-                LoadAsStructure(p, r);
             else if (ContentDescription.HasFlag(ValueTypeDescription.SerializeAble))
                 LoadAsSerializeAble(p, r);
+            else if (ContentDescription.HasFlag(ValueTypeDescription.Structure))
+                LoadAsStructure(p, r);
             else
             {
                 LoadContent(p, r);
@@ -734,14 +748,14 @@ namespace UseFullFunctions.Engines.BinaryMapper
         }
         private void BuildContent(BinaryParser p)
         {
-            Value = Activator.CreateInstance(Type);
             int enumcount = contentLengths[CollectionLengthDescription.Enumerable];
+            Value = Type.IsArray ? Array.CreateInstance(Type.GetElementType(), enumcount) : Activator.CreateInstance(Type);
             int fieldscount = contentLengths[CollectionLengthDescription.Fields];
             int propscount = contentLengths[CollectionLengthDescription.Properties];
 
             if (ContentDescription.HasFlag(ValueTypeDescription.Enumerable))
             {
-                KeyValuePair<Type, Type> fillerpair = p.EnumerableFiller.First((kvp) => kvp.Key.Equals(Type));
+                KeyValuePair<Type, Type> fillerpair = p.EnumerableFiller.First((kvp) => kvp.Key.IsAssignableFrom(Type));
 
                 object fillerobj = Activator.CreateInstance(fillerpair.Value);
                 List<object> containers = new List<object>();
