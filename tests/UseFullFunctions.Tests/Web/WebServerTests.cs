@@ -67,7 +67,7 @@ namespace UseFullFunctions.Tests.Web
 		[Fact]
 		public void ServesParsedPageOverLoopback()
 		{
-			var document = HtmlDomParser.ParseHtml("<html><body><p class=\"x\">Hallo Welt</p></body></html>");
+			var document = HtmlDomParser.ParseHtml("<html><body><p class=\"x\">Grüße</p></body></html>");
 			Start(new TestService(WebProgressImportance.Normal, Path("/"), task => task.ResponseBody = new HtmlDomDataSource(document)));
 			Assert.NotEqual(0, server.Port);
 
