@@ -66,7 +66,8 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
                 return;
             if (BufferedPen == null)
                 BufferedPen = MainGraphic.Manager.CreatePen(lb.Color, lb.Width);
-            g.DrawRectangle(BufferedPen, new RectangleF(location, size));
+            // The line lies inside the element, whose clip would cut off the right and bottom edge.
+            g.DrawRectangle(BufferedPen, new RectangleF(location, size - new SizeF(lb.Width, lb.Width)));
         }
     }
 
