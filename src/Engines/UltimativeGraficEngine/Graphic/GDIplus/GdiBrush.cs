@@ -25,11 +25,15 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
 
         public override void Dispose()
         {
+            // Kept while the native brush still lives (Dispose may come twice).
+            if (!IsDisposed)
+            {
+                if (brush is TextureBrush)
+                    texture = ((TextureBrush)brush).Image;
+                else if (brush is SolidBrush)
+                    color = ((SolidBrush)brush).Color;
+            }
             base.Dispose();
-            if (brush is SolidBrush)
-                color = ((SolidBrush)brush).Color;
-            else if (brush is TextureBrush)
-                texture = ((TextureBrush)brush).Image;
             // The native brush is disposed after unregistering. Clones own their own native copy.
             brush.Dispose();
         }

@@ -29,9 +29,13 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
 
         public override void Dispose()
         {
+            // Kept while the native pen still lives (Dispose may come twice).
+            if (!IsDisposed)
+            {
+                color = pen.Color;
+                width = pen.Width;
+            }
             base.Dispose();
-            color = pen.Color;
-            width = pen.Width;
             // Each clone owns its own native pen, so disposing one leaves the others usable.
             pen.Dispose();
         }
