@@ -57,8 +57,11 @@ namespace UseFullFunctions.Tests.GraficEngine
 		public static void Run(DisplayOptions options, Action<Initialisator> init, Action<Form> act)
 		{
 			Exception failed = null;
+			// What the window's message loop catches (Mono prints it and goes on) fails the test too.
+			System.Threading.ThreadExceptionEventHandler caught = (s, e) => failed = failed ?? e.Exception;
 			var ui = new Thread(() =>
 			{
+				Application.ThreadException += caught;
 				try
 				{
 					Init(options, init);
@@ -67,6 +70,10 @@ namespace UseFullFunctions.Tests.GraficEngine
 				catch (Exception e)
 				{
 					failed = e;
+				}
+				finally
+				{
+					Application.ThreadException -= caught;
 				}
 			});
 			ui.SetApartmentState(ApartmentState.STA);
@@ -86,7 +93,7 @@ namespace UseFullFunctions.Tests.GraficEngine
 			{
 				if (form != null)
 					form.Invoke((Action)form.Close);
-				if (!ui.Join(10000))
+				if (!ui.Join(5000))
 					throw new TimeoutException("Start did not return");
 			}
 			if (failed != null)
