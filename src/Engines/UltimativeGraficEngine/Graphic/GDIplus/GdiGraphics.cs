@@ -148,9 +148,11 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
             var p = new System.Collections.Generic.List<Region>();
             for (int start = 0; start < s.Length; start += 32)
             {
-                var format = new StringFormat(StringFormat.GenericDefault);
-                format.SetMeasurableCharacterRanges(Enumerable.Range(start, Math.Min(32, s.Length - start)).Select(c => new CharacterRange(c, 1)).ToArray());
-                p.AddRange(graphics.MeasureCharacterRanges(s, (font as GdiFont).font, new RectangleF(0, 0, Single.MaxValue, Single.MaxValue), format));
+                using (var format = new StringFormat(StringFormat.GenericDefault))
+                {
+                    format.SetMeasurableCharacterRanges(Enumerable.Range(start, Math.Min(32, s.Length - start)).Select(c => new CharacterRange(c, 1)).ToArray());
+                    p.AddRange(graphics.MeasureCharacterRanges(s, (font as GdiFont).font, new RectangleF(0, 0, Single.MaxValue, Single.MaxValue), format));
+                }
             }
             font.EndDraw();
             TextInfo[] r = new TextInfo[p.Count];
