@@ -66,12 +66,13 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
                 b.DoDraw(g);
             }
         }
-        internal bool MouseEvent(MouseEvents me, Point Location)
+        internal bool MouseEvent(MouseEvents me, Point Location, Cell asked)
         {
             //Make List
             Cell[] CellArray = Cells.ToArray();
             for (int i = CellArray.Length - 1; i >= 0; i--)
             {
+                if (CellArray[i] == asked) continue;
                 CellArray[i].MakeAbsolute(MainGraphic.Display.Size);
                 if ((me & MouseEvents.Down) == MouseEvents.Down)
                     if (CellArray[i].DoMDown(Location, me)) return true;

@@ -41,10 +41,11 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
 
         /// <summary>
         /// The active cell sees the event first and consumes it by returning true; otherwise layers
-        /// are tried from topmost to bottom.
+        /// are tried from topmost to bottom, without asking that cell again.
         /// </summary>
         public void MouseEvent(MouseEvents me, Point Location)
         {
+            Cell asked = ActiveCell;
             if (ActiveCell != null)
             {
                 if ((me & MouseEvents.Down) == MouseEvents.Down && ActiveCell.DoMDown(Location, me)) return;
@@ -56,7 +57,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
             // it.
             for (int i = LayerCount - 1; i >= 0; i--)
                 if (Layer[i].Visible)
-                    if (Layer[i].MouseEvent(me, Location))
+                    if (Layer[i].MouseEvent(me, Location, asked))
                         break;
         }
 

@@ -84,8 +84,10 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
             // The base draw uses the box's absolute options, so the box must be made absolute
             // before its first draw.
             base.DoDraw(g); // Draws the Background of this Box and all Cell Subs
+            if (!Visible)
+                return;
 
-            var t = g.Transform;
+            var t = g.Transform.StoreTransform();
             // The header and content are drawn in box-local coordinates from here on; the stored
             // transform is restored at the end.
             g.Transform.TranslateTransform(absoluteOptions.Location.X, absoluteOptions.Location.Y);
@@ -123,7 +125,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
             if (Header.MDown((PointF)p - new SizeF(absoluteOptions.Location)))
                 return true;
 
-            Content.MakeAbsolute(Options.PortSize);
+            Content.MakeAbsolute(Options.PortSize - new SizeF(0, Header.Size.Height));
 
             // The point is shifted by the box location and header height; the header height is
             // truncated to int.
@@ -162,7 +164,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
             if (!p.Inner(new RectangleF(absoluteOptions.Location, absoluteOptions.Size)))
                 return true;
 
-            Content.MakeAbsolute(Options.PortSize);
+            Content.MakeAbsolute(Options.PortSize - new SizeF(0, Header.Size.Height));
             Content.DoMMove(p - new SizeF(absoluteOptions.Location).ToSize() - 
                 new Size(0, (int)Header.Size.Height), e);
             return true;
@@ -175,7 +177,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
 
             MainGraphic.Active.ActiveCell = this;
 
-            Content.MakeAbsolute(Options.PortSize);
+            Content.MakeAbsolute(Options.PortSize - new SizeF(0, Header.Size.Height));
 
             Content.DoMUp(p - new SizeF(absoluteOptions.Location).ToSize() -
                 new Size(0, (int)Header.Size.Height), e);

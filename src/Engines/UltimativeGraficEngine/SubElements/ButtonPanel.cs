@@ -62,7 +62,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
             {
                 // Both branches return true, so any event inside the panel is consumed whether or
                 // not a child handled it.
-                if (!SubElements.MUp(new RectangleF(Location,Size), p, e)) return true;
+                if (!SubElements.MUp(new RectangleF(-Location.X, -Location.Y, Size.Width, Size.Height), p, e)) return true;
                 else return true;
             }
             else return false;
@@ -72,7 +72,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
         {
             if (ExtraFunctions.Inner(p, new RectangleF(Location, Size)))
             {
-                if (!SubElements.MMove(new RectangleF(Location,Size), p, e)) return true;
+                if (!SubElements.MMove(new RectangleF(-Location.X, -Location.Y, Size.Width, Size.Height), p, e)) return true;
                 else return true;
             }
             else return false;
@@ -83,7 +83,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
             if (ExtraFunctions.Inner(p, new RectangleF(Location,Size)))
             {
                 // Children get the press first; the panel toggles only when no child has taken it.
-                if(SubElements.MDown(new RectangleF(Location,Size), p, e)) return true;
+                if(SubElements.MDown(new RectangleF(-Location.X, -Location.Y, Size.Width, Size.Height), p, e)) return true;
                 else
                 {
                     Selected = !Selected;
@@ -103,7 +103,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
             // afterwards so later drawing is not shifted.
             var t = g.Transform.StoreTransform();
             g.Transform.TranslateTransform(Location.X, Location.Y);
-            SubElements.Draw(g, new RectangleF(Location, Size));
+            SubElements.Draw(g, new RectangleF(new PointF(), Size));
             g.Transform.ReloadTransform(t);
         }
 

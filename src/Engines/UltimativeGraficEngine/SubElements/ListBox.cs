@@ -128,7 +128,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
                 MoveH = MoveV = false;
                 return true;
             }
-            else return Content.DoMUp(p, e);
+            else return Content.DoMUp(p - (Vector2)new Size(Point.Round(Location)), e);
         }
 
         bool ListBox_MMove(Vector2 p, MouseEvents e)
@@ -156,7 +156,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
                 Content.Offset = new PointF(k, Content.Offset.Y);
                 return true;
             }
-            else return Content.DoMMove(p, e);
+            else return Content.DoMMove(p - (Vector2)new Size(Point.Round(Location)), e);
         }
 
         bool ListBox_MDown(Vector2 p, MouseEvents e)

@@ -137,11 +137,11 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
             {
                 g.Transform.ReloadTransform(t3);
                 // A clipping element is clipped to the overlap of its own bounds and r; otherwise
-                // it gets a clip of r's size at the origin.
+                // it gets r itself.
                 if (this[i].EnableClip)
                     g.Clip.AppendClip(RectangleF.Intersect(r, new RectangleF(this[i].Location, this[i].Size)));
                 else
-                    g.Clip.AppendClip(new RectangleF(new PointF(), r.Size));
+                    g.Clip.AppendClip(r);
                 this[i].DoDraw(g);
                 g.Clip.RemoveClip();
             }

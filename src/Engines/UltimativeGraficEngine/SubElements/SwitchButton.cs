@@ -59,9 +59,10 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
             else if (MainGraphic.Active.ActiveCell.ActiveSubElement == this)
             {
                 MainGraphic.Active.ActiveCell.ActiveSubElement = null;
-                // Release flips the state, and the setter then snaps Offset back to one of its two
-                // end positions.
-                Selected = !Selected;
+                // Release keeps the state the bar was pressed or dragged to: the setter snaps Offset
+                // to the end position it is nearer to.
+                Selected = Selected;
+                if (Changed != null) Changed(this);
                 return true;
             }
             else return false;
@@ -134,13 +135,13 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
             {
                 // Offsets left of the midpoint read as selected; with Width 100 and a bar width of
                 // 10, anything under 40 is true.
-                return Offset < Size.Width/2-SwipeStyle.Bar.Width;
+                return Offset < (SwipeStyle.Vertical ? Size.Height : Size.Width)/2-SwipeStyle.Bar.Width;
             }
             set
             {
                 // True puts the bar at 0 and false at the far end; with Width 100 and a bar width
                 // of 10 that end is 80.
-                Offset = value ? 0 : Size.Width - 2 * SwipeStyle.Bar.Width;
+                Offset = value ? 0 : (SwipeStyle.Vertical ? Size.Height : Size.Width) - 2 * SwipeStyle.Bar.Width;
             }
         }
 

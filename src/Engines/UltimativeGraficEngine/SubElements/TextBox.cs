@@ -47,14 +47,12 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
             Border = new BorderStyle();
             Offset = new PointF(5, 5);
             KeyCatcher = new KeyCatcher();
-            // The key catcher is registered at construction; EditMode then decides whether it
-            // stays registered or is only moved in the order.
-            MainGraphic.Active.KeyManagment.Primary.Add(KeyCatcher, KeyCatcher.Token);
             this.Owner = Owner;
             EditMode = false;
             EditChar = '_';
             EditDelay = 640;
             SupportedChars = "";
+            EmptyText = "";
             IgnoreChars = "\b";
             MaskChars = false;
             // The eye image is static, so it is created once and shared by all text boxes.
@@ -102,14 +100,14 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
         }
         bool TextBox_MDown(Vector2 p, MouseEvents e)
         {
-            // Any click anywhere turns edit mode on inside the box and off outside it. True is
-            // always returned, so this box consumes every click it is given.
+            // Any click anywhere turns edit mode on inside the box and off outside it. Only a click
+            // inside is consumed, so elements after this box still get the others.
             EditMode = ExtraFunctions.Inner(p, new RectangleF(Location.X, Location.Y, Size.Width, Size.Height));
             if (MaskChars && ExtraFunctions.Inner(p, new RectangleF(Location.X + Size.Width - Size.Height, Location.Y, Size.Height, Size.Height)))
             {
                 ShowPasswordChars = true;
             }
-            return true;
+            return EditMode;
         }
         void TextBox_Draw(object Sender, Graphics g)
         {

@@ -182,11 +182,11 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
                 MainGraphic.Active.ActiveCell.ActiveSubElement = this;
                 // Segment width is the total width split evenly; with Width 300 and three texts, d
                 // is 100 and x = 250 gives index 2.
-                float d = Size.Width / Text.Count;
+                float d = Size.Width / Math.Max(Text.Count, TextPin.Count);
                 int i = (int)((p.X - Location.X) / d);
                 // The drag can leave the control, so the index is clamped to the first or last
                 // segment instead of running off the list.
-                if (i >= Text.Count) i = Text.Count - 1;
+                if (i >= Math.Max(Text.Count, TextPin.Count)) i = Math.Max(Text.Count, TextPin.Count) - 1;
                 if (i < 0) i = 0;
                 SelectedIndex = i;
                 if (Clicked != null) Clicked(this);
@@ -202,7 +202,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
                 // Capturing the element here is what lets MMove keep updating while the pointer
                 // moves outside the bounds.
                 MainGraphic.Active.ActiveCell.ActiveSubElement = this;
-                float d = Size.Width / Text.Count;
+                float d = Size.Width / Math.Max(Text.Count, TextPin.Count);
                 float x = (p.X-Location.X)/d;
                 // No clamping is needed here because the pointer is inside the bounds, which keeps
                 // the index within the segment range.

@@ -57,8 +57,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
 
 		private void DisplayForm_Resize(object sender, EventArgs e)
 		{
-			// Passes the outer Size, not the ClientSize.
-			MainGraphic.Active.DoResize(this.Size);
+			MainGraphic.Active.DoResize(this.ClientSize);
 		}
 
 		public void UpdateBuffer()
