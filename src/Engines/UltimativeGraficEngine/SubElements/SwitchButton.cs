@@ -59,9 +59,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
             else if (MainGraphic.Active.ActiveCell.ActiveSubElement == this)
             {
                 MainGraphic.Active.ActiveCell.ActiveSubElement = null;
-                // Release keeps the state the bar was pressed or dragged to: the setter snaps Offset
-                // to the end position it is nearer to.
-                Selected = Selected;
+                // Release flips the state the press found, after a click or a drag across, and the
+                // setter then snaps Offset back to one of its two end positions.
+                Selected = !pressSelected;
                 if (Changed != null) Changed(this);
                 return true;
             }
@@ -97,6 +97,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
                 // Taking capture makes the following MMove and MUp events come back to this
                 // switch.
                 MainGraphic.Active.ActiveCell.ActiveSubElement = this;
+                pressSelected = Selected;
                 if (SwipeStyle.Vertical)
                 {
                     Offset = p.Y - Location.Y - SwipeStyle.Bar.Width;
@@ -113,6 +114,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
         }
 
         private float Offset = 0;
+        private bool pressSelected;
 
         void Button_Draw(object Sender, Graphics g)
         {
