@@ -345,6 +345,27 @@ namespace UseFullFunctions.Tests.GraficEngine
 		}
 
 		[Fact]
+		public void BoxShownByAButtonPressTakesTheReleaseAndStaysModal()
+		{
+			Box box = null;
+			int behind = 0;
+			Run((init, cell) =>
+			{
+				box = NewBox(init, 50, 50, 200, 100);
+				box.MainLayer.Visible = false;
+				cell.SubElements.Add(new Button("Open", new PointF(10, 10), new SizeF(80, 30), b => box.Show()));
+				cell.MDown += (p, e) => { behind++; return false; };
+			}, () =>
+			{
+				EngineTests.Click(form, 20, 20);
+				Frames();
+				EngineTests.Click(form, 280, 200);
+			});
+			Assert.True(box.MainLayer.Visible);
+			Assert.Equal(0, behind);
+		}
+
+		[Fact]
 		public void AutoReposCentresTheBoxInTheClientArea()
 		{
 			Box box = null;

@@ -172,6 +172,11 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
 
         internal override bool DoMUp(Point p, MouseEvents e)
         {
+            // A box shown by a press gets its release before it was first made absolute; it keeps
+            // the release from the cells behind, as below.
+            if (absoluteOptions == null)
+                return true;
+
             if (!p.Inner(new RectangleF(absoluteOptions.Location, absoluteOptions.Size)))
                 return true;
 
