@@ -12,7 +12,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
 {
     public class Map<T>:Cell,IDisposable where T:MapCell,new()
     {
-        public string StandardFolderForSegmentFiles = Application.StartupPath + "\\";
+        public string StandardFolderForSegmentFiles = Application.StartupPath + Path.DirectorySeparatorChar;
         public Func<Point, string> GetSegmentLocationPath;
 
         bool DoUpdateRealy = false;
@@ -51,13 +51,14 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
             LoadMetaObject = (r, b) => { return b; };
             LoadRealMapFromData = loadRealMapFromData;
             SaveRealMapToData = saveRealMapToData;
-            SaveMetaObject = (o, w) => { w.Write((byte[])o); };
+            SaveMetaObject = (o, w) => { if (o != null) w.Write((byte[])o); };
             WriteBinaryDataToFile = writeBinaryDataToFile;
 
             Disposed = false;
 
             BGWorker = new Thread(new ThreadStart(BGWorkerMethod));
             BGWorker.Name = "BGWorker for Map (Celltype="+typeof(T).ToString()+")";
+            BGWorker.IsBackground = true;
             BGWorker.Start();
 
             Stats = new StatisticManager();
@@ -251,7 +252,8 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
         /// <summary>
         /// Every cell is stored as exactly ConstantCellDataSize bytes. Shorter output is padded
         /// with zeros, and only the first ConstantCellDataSize bytes are kept. The loop walks
-        /// DrawingOptions.SegmentSize, so it relies on the segment having that size.
+        /// DrawingOptions.SegmentSize, so it relies on the segment having that size. An empty
+        /// (null) cell is stored as zeros.
         /// </summary>
         MapSegmentData saveRealMapToData(MapSegment<T> d)
         {
@@ -286,7 +288,8 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
                 ms = new MemoryStream();
                 bw = new BinaryWriter(ms);
 
-                d.Data[x, y].Save(bw);
+                if (d.Data[x, y] != null)
+                    d.Data[x, y].Save(bw);
 
                 // Pad the cell to the fixed size so every cell record in the file has the same
                 // length.
@@ -458,7 +461,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
             if (!Directory.Exists(folder))
                 Directory.CreateDirectory(folder);
 
-            var str = new FileStream(path, FileMode.OpenOrCreate);
+            var str = new FileStream(path, FileMode.Create);
             var w = new BinaryWriter(str);                    
             
             // With ForceSaveMap set, write errors reach the caller. Otherwise they are ignored and
@@ -486,8 +489,8 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
             return RealMap[Slot.X,Slot.Y];
         }
         /// <summary>
-        /// With no slot given, the new segment replaces the first occupied slot, or takes slot
-        /// (0,0) when the window is empty.
+        /// With no slot given, the new segment is placed relative to the first occupied slot, like
+        /// LoadSegment does, or takes slot (0,0) when the window is empty.
         /// </summary>
         public MapSegment<T> CreateSegment(int CellDataSize,object Meta,Point Location)
         {
@@ -497,7 +500,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
             {
                 if (RealMap[x, y] != null)
                 {
-                    Slot = new Point(x, y);
+                    Slot = new Point(x + Location.X - RealMap[x, y].Location.X, y + Location.Y - RealMap[x, y].Location.Y);
                     break;
                 }
             }
@@ -554,12 +557,15 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
         /// </summary>
         internal override void DoDraw(Graphic.Graphics g)
         {
+            if (!Visible)
+                return;
+
             Stats.Start();
             var t = g.Transform.StoreTransform();
-            g.Clip.AppendClip(new RectangleF(Options.Location, Options.Size));
+            g.Clip.AppendClip(new RectangleF(absoluteOptions.Location, absoluteOptions.Size));
 
             // The origin is the centre of the control, and ActualLocation is drawn there.
-            g.Transform.TranslateTransform(Options.Size.Width / 2f, Options.Size.Height / 2f);
+            g.Transform.TranslateTransform(absoluteOptions.Location.X + absoluteOptions.Size.Width / 2f, absoluteOptions.Location.Y + absoluteOptions.Size.Height / 2f);
             g.Transform.ScaleTransform(DrawingOptions.Zoom.Width, DrawingOptions.Zoom.Height);
 
             MapRect VisibleArea = VisPort();
@@ -604,7 +610,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
         public Size MaxSize()
         {
             var Zoom = new SizeF(Math.Abs(DrawingOptions.Zoom.Width), Math.Abs(DrawingOptions.Zoom.Height));
-            var ZoomedSize = new SizeF(Options.Size.Width / Zoom.Width, Options.Size.Height / Zoom.Height);
+            var ZoomedSize = new SizeF(absoluteOptions.Size.Width / Zoom.Width, absoluteOptions.Size.Height / Zoom.Height);
             var AmountSize = new SizeF(ZoomedSize.Width / DrawingOptions.DrawCellSize.Width,ZoomedSize.Height/DrawingOptions.DrawCellSize.Height);
 
             return new Size(2 +(int)Math.Ceiling(AmountSize.Width),2+(int)Math.Ceiling(AmountSize.Height));
@@ -645,19 +651,17 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
 
         /// <summary>
         /// Turns a control-space point into a map position. The offset from the centre is undone
-        /// for zoom and divided by cell size, then rounded with Ceiling and applied to
-        /// ActualLocation.
+        /// for zoom and divided by cell size, then added to ActualLocation and rounded down to the
+        /// cell under the point.
         /// </summary>
         MapPos ComputePos(Point p)
         {
-            PointF pos = ((PointF)p) - new SizeF(Options.Location) - new SizeF(Options.Size.Width / 2f, Options.Size.Height / 2f);
+            PointF pos = ((PointF)p) - new SizeF(absoluteOptions.Location) - new SizeF(absoluteOptions.Size.Width / 2f, absoluteOptions.Size.Height / 2f);
 
             pos = new PointF(-pos.X / DrawingOptions.Zoom.Width, -pos.Y / DrawingOptions.Zoom.Height);
             pos = new PointF(pos.X / DrawingOptions.DrawCellSize.Width, pos.Y / DrawingOptions.DrawCellSize.Height);
 
-            var retPos = (MapPos)ActualLocation;
-
-            retPos.CellPos -= new Size(Point.Ceiling(pos));
+            var retPos = new MapPos(ActualLocation.SegmentPos, new Point((int)Math.Floor(ActualLocation.CellPos.X - pos.X), (int)Math.Floor(ActualLocation.CellPos.Y - pos.Y)));
 
             retPos.Optimize(DrawingOptions.SegmentSize);
 
@@ -669,7 +673,10 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
         /// </summary>
         internal override bool DoMDown(Point p, MouseEvents e)
         {
-            if(p.Inner(new RectangleF(Options.Location,Options.Size)))
+            if (!Visible)
+                return false;
+
+            if(p.Inner(new RectangleF(absoluteOptions.Location,absoluteOptions.Size)))
             {
                 if (MDownCell != null)
                     MDownCell(ComputePos(p),e);
@@ -681,7 +688,10 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
         }
         internal override bool DoMMove(Point p, MouseEvents e)
         {
-            if (p.Inner(new RectangleF(Options.Location, Options.Size)))
+            if (!Visible)
+                return false;
+
+            if (p.Inner(new RectangleF(absoluteOptions.Location, absoluteOptions.Size)))
             {
                 if (MMoveCell != null)
                     MMoveCell(ComputePos(p), e);
@@ -693,7 +703,10 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
         }
         internal override bool DoMUp(Point p, MouseEvents e)
         {
-            if (p.Inner(new RectangleF(Options.Location, Options.Size)))
+            if (!Visible)
+                return false;
+
+            if (p.Inner(new RectangleF(absoluteOptions.Location, absoluteOptions.Size)))
             {
                 if (MUpCell != null)
                     MUpCell(ComputePos(p), e);
@@ -764,7 +777,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
                 SegmentPos.X += i;
             }
 
-            if(CellPos.X>SegmentSize.Width)
+            if(CellPos.X>=SegmentSize.Width)
             {
                 i = CellPos.X / SegmentSize.Width;
 
@@ -780,7 +793,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
                 SegmentPos.Y += i;
             }
 
-            if (CellPos.Y > SegmentSize.Height)
+            if (CellPos.Y >= SegmentSize.Height)
             {
                 i = CellPos.Y / SegmentSize.Height;
 

@@ -1,0 +1,386 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UseFullFunctions.Engines.UltimativeGraficEngine;
+using UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus;
+using UseFullFunctions.Engines.UltimativeGraficEngine.Map2D;
+using UseFullFunctions.Maths.Vector;
+using Xunit;
+
+namespace UseFullFunctions.Tests.Engines
+{
+	/// <summary>
+	/// A cell of one byte; it writes the byte four times and notes where each layer was drawn.
+	/// </summary>
+	public class ByteCell : MapCell
+	{
+		public static readonly List<string> Log = new List<string>();
+		public byte Value;
+		public byte[] Data;
+		public Vector2[] At = new Vector2[2];
+
+		public override void Load(BinaryReader reader, byte[] data)
+		{
+			Value = reader.ReadByte();
+			Data = data;
+		}
+
+		public override void Save(BinaryWriter writer)
+		{
+			writer.Write(new[] { Value, Value, Value, Value });
+		}
+
+		public override void Draw(UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.Graphics g, int layer, MapDrawingOptions options)
+		{
+			At[layer] = g.Transform.TransformPointToWorld(new Vector2());
+			lock (Log) Log.Add(layer.ToString());
+		}
+
+		internal static void WaitFor(Func<bool> condition)
+		{
+			var sw = Stopwatch.StartNew();
+			while (!condition())
+			{
+				Assert.True(sw.ElapsedMilliseconds < 10000, "timed out");
+				Thread.Sleep(20);
+			}
+		}
+
+		/// <summary>
+		/// Fills the window with segments -2..1, created without slots, the cell at global (x, y)
+		/// holding 10*(x+4)+(y+4).
+		/// </summary>
+		internal static Map<ByteCell> Fill(Map<ByteCell> map, string folder)
+		{
+			var segmentSize = map.DrawingOptions.SegmentSize;
+			map.StandardFolderForSegmentFiles = folder + Path.DirectorySeparatorChar;
+			for (int sy = -2; sy < 2; sy++)
+				for (int sx = -2; sx < 2; sx++)
+				{
+					var seg = map.CreateSegment(3, null, new Point(sx, sy));
+					for (int x = 0; x < segmentSize.Width; x++)
+						for (int y = 0; y < segmentSize.Height; y++)
+							seg[x, y] = new ByteCell { Value = (byte)(10 * (sx * segmentSize.Width + x + 4) + sy * segmentSize.Height + y + 4) };
+				}
+			return map;
+		}
+
+		internal static string TempFolder()
+		{
+			var dir = Path.Combine(Path.GetTempPath(), "map2d-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			return dir;
+		}
+	}
+
+	public class Map2DCoordinateTests
+	{
+		[Fact]
+		public void MapPosOptimizeCarriesCellsIntoSegments()
+		{
+			var p = new MapPos(new Point(0, 0), new Point(16, -3));
+			p.Optimize(new Size(16, 16));
+			Assert.True(p == new MapPos(new Point(1, -1), new Point(0, 13)));
+			p = new MapPos(new Point(0, 0), new Point(35, -16));
+			p.Optimize(new Size(16, 16));
+			Assert.True(p == new MapPos(new Point(2, -1), new Point(3, 0)));
+			p = new MapPos(new Point(0, 0), new Point(15, 0));
+			p.Optimize(new Size(16, 16));
+			Assert.True(p == new MapPos(new Point(0, 0), new Point(15, 0)));
+			Assert.Equal(new Size(13, -2), MapPos.DistSize(new MapPos(new Point(0, 0), new Point(5, 4)), new MapPos(new Point(1, 0), new Point(2, 2)), new Size(16, 16)));
+		}
+
+		[Fact]
+		public void MapPosFKeepsTheFractionAndConvertsByCeiling()
+		{
+			var p = new MapPosF(new Point(0, 0), new PointF(17.5f, -1.5f));
+			p.Optimize(new Size(16, 16));
+			Assert.True(p == new MapPosF(new Point(1, -1), new PointF(1.5f, 14.5f)));
+			Assert.Equal(new SizeF(30.5f, 0), MapPosF.DistSize(new MapPosF(new Point(1, 0), new PointF(2.5f, 0)), new MapPosF(new Point(3, 0), new PointF(1, 0)), new Size(16, 16)));
+			Assert.True((MapPos)new MapPosF(new Point(0, 0), new PointF(1.2f, -1.2f)) == new MapPos(new Point(0, 0), new Point(2, -1)));
+		}
+
+		[Fact]
+		public void MapRectSortsCornersAndContainsItsEdges()
+		{
+			var a = new MapPos(new Point(2, 0), new Point(5, 1));
+			var b = new MapPos(new Point(0, 0), new Point(3, 7));
+			var r = new MapRect(a, b);
+			Assert.True(r.Pos1 == new MapPos(new Point(0, 0), new Point(3, 1)));
+			Assert.True(r.Pos2 == new MapPos(new Point(2, 0), new Point(5, 7)));
+			Assert.True(r == new MapRect(b, a));
+			Assert.Equal(new Size(22, 6), r.GetSize(new Size(10, 10)));
+			Assert.True(r.Contains(new Point(0, 0), new Point(3, 1)));
+			Assert.True(r.Contains(new Point(1, 0), new Point(0, 4)));
+			Assert.False(r.Contains(new Point(0, 0), new Point(2, 4)));
+			Assert.False(r.Contains(new Point(2, 0), new Point(6, 4)));
+			Assert.False(r.Contains(new Point(3, 0)));
+		}
+	}
+
+	/// <summary>
+	/// Every cell needs the engine started (DefaultStyleProfile reads MainGraphic.Manager), so
+	/// all map tests share the one window.
+	/// </summary>
+	[CollectionDefinition("Map2D window")]
+	public class MapWindowCollection : ICollectionFixture<MapWindow>
+	{
+	}
+
+	[Collection("Map2D window")]
+	public class Map2DSegmentTests
+	{
+		static Map<ByteCell> NewMap(string folder)
+		{
+			return ByteCell.Fill(new Map<ByteCell>(new VisualOptions(new PointF(), new SizeF(100, 100)), new MapDrawingOptions(1, new Size(2, 2), new SizeF(10, 10), new SizeF(1, 1))), folder);
+		}
+
+		[Fact]
+		public void CreateSegmentPlacesByLocationAndIndexerFindsCells()
+		{
+			var map = NewMap(ByteCell.TempFolder());
+			try
+			{
+				for (int x = 0; x < 4; x++)
+					for (int y = 0; y < 4; y++)
+						Assert.Equal(new Point(x - 2, y - 2), map.GetSlot(new Point(x, y)).Location);
+				Assert.Equal(10 * 2 + 6, map[new MapPos(new Point(-1, 1), new Point(0, 0))].Value);
+				map[new MapPos(new Point(1, 1), new Point(1, 1))] = new ByteCell { Value = 7 };
+				Assert.Equal(7, map.GetSlot(new Point(3, 3))[1, 1].Value);
+				Assert.Null(map[new MapPos(new Point(5, 0), new Point(0, 0))]);
+				using (var plain = new Map<ByteCell>(new VisualOptions(new PointF(), new SizeF(1, 1)), map.DrawingOptions))
+					Assert.Equal(Path.Combine(System.Windows.Forms.Application.StartupPath, "md_1_-2.rmd"), plain.GetSegmentLocationPath(new Point(1, -2)));
+			}
+			finally
+			{
+				map.Dispose();
+			}
+		}
+
+		[Fact]
+		public void SegmentsLeavingTheWindowAreSavedAndLoadedBackOnReturn()
+		{
+			var dir = ByteCell.TempFolder();
+			var map = NewMap(dir);
+			try
+			{
+				map.GetSlot(new Point(2, 2))[0, 1] = null;
+				map.MoveToPosition(new MapPosF(new Point(40, 40), new PointF()));
+				Assert.Null(map.GetSlot(new Point(2, 2)));
+				ByteCell.WaitFor(() => Directory.GetFiles(dir, "md_*.rmd").Length == 16);
+				ByteCell.WaitFor(() => Directory.GetFiles(dir).All(f => new FileInfo(f).Length == 4 * 5 + 4 + 4 * 3));
+
+				map.MoveToPosition(new MapPosF(new Point(0, 0), new PointF()));
+				ByteCell.WaitFor(() => Enumerable.Range(0, 16).All(i => map.GetSlot(new Point(i % 4, i / 4)) != null));
+				for (int x = -4; x < 4; x++)
+					for (int y = -4; y < 4; y++)
+					{
+						var pos = new MapPos(new Point(0, 0), new Point(x, y));
+						pos.Optimize(new Size(2, 2));
+						var cell = map[pos];
+						byte value = (byte)(x == 0 && y == 1 ? 0 : 10 * (x + 4) + y + 4);
+						Assert.Equal(value, cell.Value);
+						Assert.Equal(new[] { value, value, value }, cell.Data);
+					}
+				Assert.Equal(new byte[0], map.GetSlot(new Point(0, 0)).Meta);
+			}
+			finally
+			{
+				map.Dispose();
+				Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
+		public void SaveMapReplacesALongerOldFile()
+		{
+			var dir = ByteCell.TempFolder();
+			var map = NewMap(dir);
+			try
+			{
+				var path = Path.Combine(dir, "md_0_0.rmd");
+				File.WriteAllBytes(path, new byte[100]);
+				map.SaveMap();
+				ByteCell.WaitFor(() => Directory.GetFiles(dir).Length == 16 && new FileInfo(path).Length == 4 * 5 + 4 + 4 * 3);
+			}
+			finally
+			{
+				map.Dispose();
+				Directory.Delete(dir, true);
+			}
+		}
+	}
+
+	/// <summary>
+	/// One engine window for the process (MainGraphic starts once): a map at a quarter of the
+	/// window, half its size (relative options), zoom 2 on 10-pixel cells, two layers, a sprite
+	/// that moves and a sprite in a list that marks the end of each frame.
+	/// </summary>
+	public sealed class MapWindow : IDisposable
+	{
+		public Map<ByteCell> Map;
+		public Sprite<ByteCell> Sprite;
+		public Vector2 SpriteAt;
+		readonly string folder = ByteCell.TempFolder();
+		readonly Thread ui;
+
+		public MapWindow()
+		{
+			var ready = new ManualResetEvent(false);
+			ui = new Thread(() =>
+			{
+				var options = new DisplayOptions("map2d", "Map2D", null, false, true, new GdiGraphicsManager(), new Size(400, 300)) { ShowDebug = false };
+				MainGraphic.Init(options, init =>
+				{
+					var layer = init.NewLayer(init.NewSegment("map2d"));
+					Map = ByteCell.Fill(new Map<ByteCell>(new VisualOptions(new PointF(0.25f, 0.25f), new SizeF(0.5f, 0.5f), true, new PointF(), new SizeF(1, 1)),
+						new MapDrawingOptions(2, new Size(4, 4), new SizeF(10, 10), new SizeF(2, 2))), folder);
+					Map.MoveToPosition(new MapPosF(new Point(0, 0), new PointF(1.5f, 2.5f)), false);
+					Sprite = new Sprite<ByteCell>(new MapPosF(new Point(0, 0), new PointF(3, 1)), new SizeF(10, 10), Map, (s, g) =>
+					{
+						SpriteAt = g.Transform.TransformPointToWorld(new Vector2());
+						lock (ByteCell.Log) ByteCell.Log.Add("sprite");
+					});
+					Map.Sprites.SimpleSprites.Add(Sprite);
+					Map.Sprites.SpriteLists.Add(new List<Sprite<ByteCell>> { new Sprite<ByteCell>(new MapPosF(), new SizeF(1, 1), Map, (s, g) =>
+					{
+						lock (ByteCell.Log) ByteCell.Log.Add("end");
+					}) });
+					layer.Add(Map);
+				});
+				ready.Set();
+				MainGraphic.Start("map2d");
+			});
+			ui.IsBackground = true;
+			ui.SetApartmentState(ApartmentState.STA);
+			ui.Start();
+			ready.WaitOne();
+		}
+
+		/// <summary>
+		/// The log of one whole frame, up to its "end".
+		/// </summary>
+		public List<string> Frame()
+		{
+			lock (ByteCell.Log) ByteCell.Log.Clear();
+			ByteCell.WaitFor(() => { lock (ByteCell.Log) return ByteCell.Log.Count(e => e == "end") >= 2; });
+			lock (ByteCell.Log)
+			{
+				int start = ByteCell.Log.IndexOf("end") + 1;
+				return ByteCell.Log.GetRange(start, ByteCell.Log.IndexOf("end", start) - start + 1);
+			}
+		}
+
+		public void Dispose()
+		{
+			Map.Dispose();
+			MainGraphic.Display.Dispose();
+			ui.Join(5000);
+			Directory.Delete(folder, true);
+		}
+	}
+
+	[Collection("Map2D window")]
+	public class Map2DWindowTests
+	{
+		readonly MapWindow window;
+		readonly Map<ByteCell> map;
+		readonly Vector2 centre;
+
+		public Map2DWindowTests(MapWindow window)
+		{
+			this.window = window;
+			map = window.Map;
+			centre = new Vector2(MainGraphic.Display.Size.X / 2, MainGraphic.Display.Size.Y / 2);
+		}
+
+		/// <summary>
+		/// Where the cell at global (x, y) belongs: ActualLocation (1.5, 2.5) at the map's centre,
+		/// 20 pixels a cell.
+		/// </summary>
+		Vector2 Place(float x, float y)
+		{
+			return centre + new Vector2((x - 1.5f) * 20, (y - 2.5f) * 20);
+		}
+
+		[Fact]
+		public void DrawsLayerByLayerAroundTheLocationThenTheSprites()
+		{
+			var frame = window.Frame();
+			int n = frame.Count(e => e == "0");
+			Assert.True(n > 20);
+			Assert.Equal(Enumerable.Repeat("0", n).Concat(Enumerable.Repeat("1", n)).Concat(new[] { "sprite", "end" }), frame);
+			Assert.Equal(Place(1, 2), map[new MapPos(new Point(0, 0), new Point(1, 2))].At[1]);
+			Assert.Equal(Place(-3, 0), map[new MapPos(new Point(-1, 0), new Point(1, 0))].At[0]);
+			Assert.Equal(Place(3, 1), window.SpriteAt);
+			Assert.Equal(new Size(2 + (int)Math.Ceiling(MainGraphic.Display.Size.X / 2 / 2 / 10), 2 + (int)Math.Ceiling(MainGraphic.Display.Size.Y / 2 / 2 / 10)), map.MaxSize());
+		}
+
+		[Fact]
+		public void ClickReportsTheCellDrawnUnderThePointer()
+		{
+			window.Frame();
+			var clicks = new List<MapPos>();
+			MouseOnCellHandler h = (pos, e) => clicks.Add(pos);
+			map.MDownCell += h;
+			var points = new[] { new Point((int)centre.X + 25, (int)centre.Y - 35), new Point((int)centre.X - 75, (int)centre.Y - 68), new Point(5, 5) };
+			foreach (var p in points)
+				MainGraphic.Active.MouseEvent(MouseEvents.Down | MouseEvents.Left, p);
+			map.MDownCell -= h;
+			Assert.Equal(2, clicks.Count);
+			Assert.True(clicks[1].SegmentPos == new Point(-1, -1));
+			for (int i = 0; i < 2; i++)
+			{
+				var at = map[clicks[i]].At[0];
+				Assert.InRange(points[i].X, at.X, at.X + 19.99f);
+				Assert.InRange(points[i].Y, at.Y, at.Y + 19.99f);
+			}
+		}
+
+		[Fact]
+		public void HiddenMapNeitherDrawsNorTakesClicks()
+		{
+			int clicks = 0;
+			MouseOnCellHandler h = (pos, e) => clicks++;
+			map.MDownCell += h;
+			map.Visible = false;
+			try
+			{
+				Thread.Sleep(200);
+				lock (ByteCell.Log) ByteCell.Log.Clear();
+				Thread.Sleep(200);
+				lock (ByteCell.Log) Assert.Empty(ByteCell.Log);
+				MainGraphic.Active.MouseEvent(MouseEvents.Down | MouseEvents.Left, new Point((int)centre.X, (int)centre.Y));
+				Assert.Equal(0, clicks);
+			}
+			finally
+			{
+				map.Visible = true;
+				map.MDownCell -= h;
+			}
+		}
+
+		[Fact]
+		public void SpriteMovesAcrossSegmentsAndLeavesTheView()
+		{
+			try
+			{
+				window.Sprite.Move(new SizeF(-4.5f, 0));
+				Assert.True(window.Sprite.Location == new MapPosF(new Point(-1, 0), new PointF(2.5f, 1)));
+				window.Frame();
+				Assert.Equal(Place(-1.5f, 1), window.SpriteAt);
+				window.Sprite.Move(new SizeF(40, 0));
+				Assert.False(window.Sprite.IsVisible());
+				Assert.DoesNotContain("sprite", window.Frame());
+			}
+			finally
+			{
+				window.Sprite.Location = new MapPosF(new Point(0, 0), new PointF(3, 1));
+			}
+		}
+	}
+}
