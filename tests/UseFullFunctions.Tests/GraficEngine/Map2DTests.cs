@@ -11,7 +11,7 @@ using UseFullFunctions.Engines.UltimativeGraficEngine.Map2D;
 using UseFullFunctions.Maths.Vector;
 using Xunit;
 
-namespace UseFullFunctions.Tests.Engines
+namespace UseFullFunctions.Tests.GraficEngine
 {
 	/// <summary>
 	/// A cell of one byte; it writes the byte four times and notes where each layer was drawn.
@@ -122,28 +122,34 @@ namespace UseFullFunctions.Tests.Engines
 		}
 	}
 
-	/// <summary>
-	/// Every cell needs the engine started (DefaultStyleProfile reads MainGraphic.Manager), so
-	/// all map tests share the one window.
-	/// </summary>
-	[CollectionDefinition("Map2D window")]
-	public class MapWindowCollection : ICollectionFixture<MapWindow>
-	{
-	}
-
-	[Collection("Map2D window")]
 	public class Map2DSegmentTests
 	{
-		static Map<ByteCell> NewMap(string folder)
+		/// <summary>
+		/// A map of 2×2 segments filled by ByteCell.Fill, its files in a temp folder; cells need the
+		/// engine initialised (DefaultStyleProfile reads MainGraphic.Manager).
+		/// </summary>
+		static void WithMap(Action<Map<ByteCell>, string> act)
 		{
-			return ByteCell.Fill(new Map<ByteCell>(new VisualOptions(new PointF(), new SizeF(100, 100)), new MapDrawingOptions(1, new Size(2, 2), new SizeF(10, 10), new SizeF(1, 1))), folder);
+			EngineRun.Initialized(() =>
+			{
+				var dir = ByteCell.TempFolder();
+				var map = ByteCell.Fill(new Map<ByteCell>(new VisualOptions(new PointF(), new SizeF(100, 100)), new MapDrawingOptions(1, new Size(2, 2), new SizeF(10, 10), new SizeF(1, 1))), dir);
+				try
+				{
+					act(map, dir);
+				}
+				finally
+				{
+					map.Dispose();
+					Directory.Delete(dir, true);
+				}
+			});
 		}
 
 		[Fact]
 		public void CreateSegmentPlacesByLocationAndIndexerFindsCells()
 		{
-			var map = NewMap(ByteCell.TempFolder());
-			try
+			WithMap((map, dir) =>
 			{
 				for (int x = 0; x < 4; x++)
 					for (int y = 0; y < 4; y++)
@@ -154,19 +160,13 @@ namespace UseFullFunctions.Tests.Engines
 				Assert.Null(map[new MapPos(new Point(5, 0), new Point(0, 0))]);
 				using (var plain = new Map<ByteCell>(new VisualOptions(new PointF(), new SizeF(1, 1)), map.DrawingOptions))
 					Assert.Equal(Path.Combine(System.Windows.Forms.Application.StartupPath, "md_1_-2.rmd"), plain.GetSegmentLocationPath(new Point(1, -2)));
-			}
-			finally
-			{
-				map.Dispose();
-			}
+			});
 		}
 
 		[Fact]
 		public void SegmentsLeavingTheWindowAreSavedAndLoadedBackOnReturn()
 		{
-			var dir = ByteCell.TempFolder();
-			var map = NewMap(dir);
-			try
+			WithMap((map, dir) =>
 			{
 				map.GetSlot(new Point(2, 2))[0, 1] = null;
 				map.MoveToPosition(new MapPosF(new Point(40, 40), new PointF()));
@@ -187,84 +187,74 @@ namespace UseFullFunctions.Tests.Engines
 						Assert.Equal(new[] { value, value, value }, cell.Data);
 					}
 				Assert.Equal(new byte[0], map.GetSlot(new Point(0, 0)).Meta);
-			}
-			finally
-			{
-				map.Dispose();
-				Directory.Delete(dir, true);
-			}
+			});
 		}
 
 		[Fact]
 		public void SaveMapReplacesALongerOldFile()
 		{
-			var dir = ByteCell.TempFolder();
-			var map = NewMap(dir);
-			try
+			WithMap((map, dir) =>
 			{
 				var path = Path.Combine(dir, "md_0_0.rmd");
 				File.WriteAllBytes(path, new byte[100]);
 				map.SaveMap();
 				ByteCell.WaitFor(() => Directory.GetFiles(dir).Length == 16 && new FileInfo(path).Length == 4 * 5 + 4 + 4 * 3);
-			}
-			finally
-			{
-				map.Dispose();
-				Directory.Delete(dir, true);
-			}
+			});
 		}
 	}
 
-	/// <summary>
-	/// One engine window for the process (MainGraphic starts once): a map at a quarter of the
-	/// window, half its size (relative options), zoom 2 on 10-pixel cells, two layers, a sprite
-	/// that moves and a sprite in a list that marks the end of each frame.
-	/// </summary>
-	public sealed class MapWindow : IDisposable
+	public class Map2DWindowTests
 	{
-		public Map<ByteCell> Map;
-		public Sprite<ByteCell> Sprite;
-		public Vector2 SpriteAt;
-		readonly string folder = ByteCell.TempFolder();
-		readonly Thread ui;
+		static Vector2 spriteAt;
 
-		public MapWindow()
+		/// <summary>
+		/// Runs a window with a map at a quarter of it, half its size (relative options), zoom 2 on
+		/// 10-pixel cells, two layers, ActualLocation (1.5, 2.5) in segment (0,0), a sprite at
+		/// cell (3, 1) and a sprite in a list that marks the end of each frame; act gets the map,
+		/// the sprite, the window and the map's centre.
+		/// </summary>
+		static void RunMap(Action<Map<ByteCell>, Sprite<ByteCell>, System.Windows.Forms.Form, Vector2> act)
 		{
-			var ready = new ManualResetEvent(false);
-			ui = new Thread(() =>
+			Map<ByteCell> map = null;
+			Sprite<ByteCell> sprite = null;
+			var dir = ByteCell.TempFolder();
+			var options = EngineRun.Options();
+			options.Size = new Size(640, 480);
+			EngineRun.Run(options, init =>
 			{
-				var options = new DisplayOptions("map2d", "Map2D", null, false, true, new GdiGraphicsManager(), new Size(400, 300)) { ShowDebug = false };
-				MainGraphic.Init(options, init =>
+				var layer = init.NewLayer(init.NewSegment("map2d"));
+				map = ByteCell.Fill(new Map<ByteCell>(new VisualOptions(new PointF(0.25f, 0.25f), new SizeF(0.5f, 0.5f), true, new PointF(), new SizeF(1, 1)),
+					new MapDrawingOptions(2, new Size(4, 4), new SizeF(10, 10), new SizeF(2, 2))), dir);
+				map.MoveToPosition(new MapPosF(new Point(0, 0), new PointF(1.5f, 2.5f)), false);
+				sprite = new Sprite<ByteCell>(new MapPosF(new Point(0, 0), new PointF(3, 1)), new SizeF(10, 10), map, (s, g) =>
 				{
-					var layer = init.NewLayer(init.NewSegment("map2d"));
-					Map = ByteCell.Fill(new Map<ByteCell>(new VisualOptions(new PointF(0.25f, 0.25f), new SizeF(0.5f, 0.5f), true, new PointF(), new SizeF(1, 1)),
-						new MapDrawingOptions(2, new Size(4, 4), new SizeF(10, 10), new SizeF(2, 2))), folder);
-					Map.MoveToPosition(new MapPosF(new Point(0, 0), new PointF(1.5f, 2.5f)), false);
-					Sprite = new Sprite<ByteCell>(new MapPosF(new Point(0, 0), new PointF(3, 1)), new SizeF(10, 10), Map, (s, g) =>
-					{
-						SpriteAt = g.Transform.TransformPointToWorld(new Vector2());
-						lock (ByteCell.Log) ByteCell.Log.Add("sprite");
-					});
-					Map.Sprites.SimpleSprites.Add(Sprite);
-					Map.Sprites.SpriteLists.Add(new List<Sprite<ByteCell>> { new Sprite<ByteCell>(new MapPosF(), new SizeF(1, 1), Map, (s, g) =>
-					{
-						lock (ByteCell.Log) ByteCell.Log.Add("end");
-					}) });
-					layer.Add(Map);
+					spriteAt = g.Transform.TransformPointToWorld(new Vector2());
+					lock (ByteCell.Log) ByteCell.Log.Add("sprite");
 				});
-				ready.Set();
-				MainGraphic.Start("map2d");
+				map.Sprites.SimpleSprites.Add(sprite);
+				map.Sprites.SpriteLists.Add(new List<Sprite<ByteCell>> { new Sprite<ByteCell>(new MapPosF(), new SizeF(1, 1), map, (s, g) =>
+				{
+					lock (ByteCell.Log) ByteCell.Log.Add("end");
+				}) });
+				layer.Add(map);
+			}, form =>
+			{
+				try
+				{
+					act(map, sprite, form, new Vector2(MainGraphic.Display.Size.X / 2, MainGraphic.Display.Size.Y / 2));
+				}
+				finally
+				{
+					map.Dispose();
+				}
 			});
-			ui.IsBackground = true;
-			ui.SetApartmentState(ApartmentState.STA);
-			ui.Start();
-			ready.WaitOne();
+			Directory.Delete(dir, true);
 		}
 
 		/// <summary>
 		/// The log of one whole frame, up to its "end".
 		/// </summary>
-		public List<string> Frame()
+		static List<string> Frame()
 		{
 			lock (ByteCell.Log) ByteCell.Log.Clear();
 			ByteCell.WaitFor(() => { lock (ByteCell.Log) return ByteCell.Log.Count(e => e == "end") >= 2; });
@@ -275,34 +265,11 @@ namespace UseFullFunctions.Tests.Engines
 			}
 		}
 
-		public void Dispose()
-		{
-			Map.Dispose();
-			MainGraphic.Display.Dispose();
-			ui.Join(5000);
-			Directory.Delete(folder, true);
-		}
-	}
-
-	[Collection("Map2D window")]
-	public class Map2DWindowTests
-	{
-		readonly MapWindow window;
-		readonly Map<ByteCell> map;
-		readonly Vector2 centre;
-
-		public Map2DWindowTests(MapWindow window)
-		{
-			this.window = window;
-			map = window.Map;
-			centre = new Vector2(MainGraphic.Display.Size.X / 2, MainGraphic.Display.Size.Y / 2);
-		}
-
 		/// <summary>
-		/// Where the cell at global (x, y) belongs: ActualLocation (1.5, 2.5) at the map's centre,
-		/// 20 pixels a cell.
+		/// Where the cell at global (x, y) belongs: ActualLocation at the map's centre, 20 pixels a
+		/// cell.
 		/// </summary>
-		Vector2 Place(float x, float y)
+		static Vector2 Place(Vector2 centre, float x, float y)
 		{
 			return centre + new Vector2((x - 1.5f) * 20, (y - 2.5f) * 20);
 		}
@@ -310,77 +277,71 @@ namespace UseFullFunctions.Tests.Engines
 		[Fact]
 		public void DrawsLayerByLayerAroundTheLocationThenTheSprites()
 		{
-			var frame = window.Frame();
-			int n = frame.Count(e => e == "0");
-			Assert.True(n > 20);
-			Assert.Equal(Enumerable.Repeat("0", n).Concat(Enumerable.Repeat("1", n)).Concat(new[] { "sprite", "end" }), frame);
-			Assert.Equal(Place(1, 2), map[new MapPos(new Point(0, 0), new Point(1, 2))].At[1]);
-			Assert.Equal(Place(-3, 0), map[new MapPos(new Point(-1, 0), new Point(1, 0))].At[0]);
-			Assert.Equal(Place(3, 1), window.SpriteAt);
-			Assert.Equal(new Size(2 + (int)Math.Ceiling(MainGraphic.Display.Size.X / 2 / 2 / 10), 2 + (int)Math.Ceiling(MainGraphic.Display.Size.Y / 2 / 2 / 10)), map.MaxSize());
+			RunMap((map, sprite, form, centre) =>
+			{
+				var frame = Frame();
+				int n = frame.Count(e => e == "0");
+				Assert.True(n > 20);
+				Assert.Equal(Enumerable.Repeat("0", n).Concat(Enumerable.Repeat("1", n)).Concat(new[] { "sprite", "end" }), frame);
+				Assert.Equal(Place(centre, 1, 2), map[new MapPos(new Point(0, 0), new Point(1, 2))].At[1]);
+				Assert.Equal(Place(centre, -3, 0), map[new MapPos(new Point(-1, 0), new Point(1, 0))].At[0]);
+				Assert.Equal(Place(centre, 3, 1), spriteAt);
+				Assert.Equal(new Size(2 + (int)Math.Ceiling(centre.X / 2 / 10), 2 + (int)Math.Ceiling(centre.Y / 2 / 10)), map.MaxSize());
+			});
 		}
 
 		[Fact]
 		public void ClickReportsTheCellDrawnUnderThePointer()
 		{
-			window.Frame();
-			var clicks = new List<MapPos>();
-			MouseOnCellHandler h = (pos, e) => clicks.Add(pos);
-			map.MDownCell += h;
-			var points = new[] { new Point((int)centre.X + 25, (int)centre.Y - 35), new Point((int)centre.X - 75, (int)centre.Y - 68), new Point(5, 5) };
-			foreach (var p in points)
-				MainGraphic.Active.MouseEvent(MouseEvents.Down | MouseEvents.Left, p);
-			map.MDownCell -= h;
-			Assert.Equal(2, clicks.Count);
-			Assert.True(clicks[1].SegmentPos == new Point(-1, -1));
-			for (int i = 0; i < 2; i++)
+			RunMap((map, sprite, form, centre) =>
 			{
-				var at = map[clicks[i]].At[0];
-				Assert.InRange(points[i].X, at.X, at.X + 19.99f);
-				Assert.InRange(points[i].Y, at.Y, at.Y + 19.99f);
-			}
+				Frame();
+				var clicks = new List<MapPos>();
+				map.MDownCell += (pos, e) => clicks.Add(pos);
+				var points = new[] { new Point((int)centre.X + 25, (int)centre.Y - 35), new Point((int)centre.X - 75, (int)centre.Y - 68), new Point(5, 5) };
+				foreach (var p in points)
+					EngineTests.Click(form, p.X, p.Y);
+				Assert.Equal(2, clicks.Count);
+				Assert.True(clicks[1].SegmentPos == new Point(-1, -1));
+				for (int i = 0; i < 2; i++)
+				{
+					var at = map[clicks[i]].At[0];
+					Assert.InRange(points[i].X, at.X, at.X + 19.99f);
+					Assert.InRange(points[i].Y, at.Y, at.Y + 19.99f);
+				}
+			});
 		}
 
 		[Fact]
 		public void HiddenMapNeitherDrawsNorTakesClicks()
 		{
-			int clicks = 0;
-			MouseOnCellHandler h = (pos, e) => clicks++;
-			map.MDownCell += h;
-			map.Visible = false;
-			try
+			RunMap((map, sprite, form, centre) =>
 			{
+				int clicks = 0;
+				map.MDownCell += (pos, e) => clicks++;
+				map.Visible = false;
 				Thread.Sleep(200);
 				lock (ByteCell.Log) ByteCell.Log.Clear();
 				Thread.Sleep(200);
 				lock (ByteCell.Log) Assert.Empty(ByteCell.Log);
-				MainGraphic.Active.MouseEvent(MouseEvents.Down | MouseEvents.Left, new Point((int)centre.X, (int)centre.Y));
+				EngineTests.Click(form, (int)centre.X, (int)centre.Y);
 				Assert.Equal(0, clicks);
-			}
-			finally
-			{
-				map.Visible = true;
-				map.MDownCell -= h;
-			}
+			});
 		}
 
 		[Fact]
 		public void SpriteMovesAcrossSegmentsAndLeavesTheView()
 		{
-			try
+			RunMap((map, sprite, form, centre) =>
 			{
-				window.Sprite.Move(new SizeF(-4.5f, 0));
-				Assert.True(window.Sprite.Location == new MapPosF(new Point(-1, 0), new PointF(2.5f, 1)));
-				window.Frame();
-				Assert.Equal(Place(-1.5f, 1), window.SpriteAt);
-				window.Sprite.Move(new SizeF(40, 0));
-				Assert.False(window.Sprite.IsVisible());
-				Assert.DoesNotContain("sprite", window.Frame());
-			}
-			finally
-			{
-				window.Sprite.Location = new MapPosF(new Point(0, 0), new PointF(3, 1));
-			}
+				sprite.Move(new SizeF(-4.5f, 0));
+				Assert.True(sprite.Location == new MapPosF(new Point(-1, 0), new PointF(2.5f, 1)));
+				Frame();
+				Assert.Equal(Place(centre, -1.5f, 1), spriteAt);
+				sprite.Move(new SizeF(40, 0));
+				Assert.False(sprite.IsVisible());
+				Assert.DoesNotContain("sprite", Frame());
+			});
 		}
 	}
 }
