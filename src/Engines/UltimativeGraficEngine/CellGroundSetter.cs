@@ -22,7 +22,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
 			// later one in this order wins: Pin over Image over Color.
 			ok = group.FindName(prefix + "Image");
 			if (ok != null)
-				cg.StyleParameter = new Bitmap(File.OpenRead(ok.GetString()));
+				cg.StyleParameter = MainGraphic.Manager.CreateImage(ok.GetString());
 			ok = group.FindName(prefix + "Pin");
 			if (ok != null)
 				cg.StyleParameter = Loading.NormalCellLoader.CreateSmartPin(ok);

@@ -187,9 +187,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
 			OptionsKey ok = group.FindName(prefix + "Color");
 			if (ok != null)
 				es.Color = Color.FromName(ok.GetString());
-			// Runs even when the key is missing, which passes null to CreateSmartPin and may
-			// overwrite a pin already set.
-			es.ColorPin = Loading.NormalCellLoader.CreateSmartPin(group.FindName(prefix + "ColorPin"));
+			ok = group.FindName(prefix + "ColorPin");
+			if (ok != null)
+				es.ColorPin = Loading.NormalCellLoader.CreateSmartPin(ok);
 
 			ok = group.FindName(prefix + "Size");
 			if (ok != null)

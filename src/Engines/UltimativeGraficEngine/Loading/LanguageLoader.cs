@@ -36,6 +36,8 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Loading
                         dict[pin.Id2] = k.GetString();
                     else
                         dict.Add(pin.Id2, k.GetString());
+                    // The text pins of the sub elements read the loaded language from this store.
+                    StaticRessources.Strings.AddOrSetEntry(pin, k.GetString(), 0);
                 }
             }
             return done;

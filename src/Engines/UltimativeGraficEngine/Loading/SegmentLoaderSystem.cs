@@ -120,7 +120,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Loading
             }
 
             // Load first segment
-            MainGraphic.GetSegmentByIndex(1);
+            MainGraphic.GetSegmentByIndex(0);
 
             // Clear list
             CellsToLoad.Clear();
