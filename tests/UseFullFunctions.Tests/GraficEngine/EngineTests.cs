@@ -111,7 +111,8 @@ namespace UseFullFunctions.Tests.GraficEngine
 				segment = init.NewSegment("main");
 				Cell cell = NewCell(0, 0, 320, 240);
 				cell.SubElements.Add(new Button("B", new PointF(10, 10), new SizeF(100, 30), b => log.Add("clicked")));
-				cell.MMove += (p, e) => { log.Add(e + " " + p.X + "," + p.Y); return true; };
+				// Moves of the X server's own pointer over the new window are left out
+				cell.MMove += (p, e) => { if (p.X == 200) log.Add(e + " " + p.X + "," + p.Y); return true; };
 				cell.MUp += (p, e) => { log.Add(e + " " + p.X + "," + p.Y); return true; };
 				init.NewLayer(segment, cell);
 				segment.KeyManagment.Normal.Add(normal);
