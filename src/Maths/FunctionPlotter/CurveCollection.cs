@@ -98,9 +98,7 @@ namespace UseFullFunctions.Maths.FunctionPlotter
                             catch { }
                             st += x.Interval / Current.IntervallSteps;
                         }
-                        // Optimize reads the first element, so an empty sample list throws here;
-                        // DrawLines also needs at least two points.
-                        g.DrawLines(p, Optimize(LineList, Size.Height).ToArray());
+                        if (LineList.Count >= 2) g.DrawLines(p, Optimize(LineList, Size.Height).ToArray());
                         break;
 
                     case CurveDrawMode.Curve:
@@ -116,8 +114,7 @@ namespace UseFullFunctions.Maths.FunctionPlotter
                             st += x.Interval / Current.IntervallSteps;
                         }
 
-                        // DrawCurve likewise needs at least two points after Optimize.
-                        g.DrawCurve(p, Optimize(CurveList, Size.Height).ToArray());
+                        if (CurveList.Count >= 2) g.DrawCurve(p, Optimize(CurveList, Size.Height).ToArray());
                         break;
                 }
                 // The pen is disposed per curve; an exception from DrawLines or DrawCurve would
@@ -144,7 +141,6 @@ namespace UseFullFunctions.Maths.FunctionPlotter
             int state = 0;
             Point pstt, ped = default(Point);
 
-            // Throws on an empty list because element 0 is read unconditionally.
             l2.Add(pstt = l1[0]);
 
             for (int pos = 1; pos < l1.Count - 1; pos++)

@@ -145,7 +145,7 @@ namespace UseFullFunctions.Maths.FunctionPlotter {
     ///<summary>Ruft das YAxis-Objekt ab oder legt es fest.</summary>
     public AxisDescription YAxis { //y-Achse
       get { return yAxis; }
-      set { if (value == null) throw new ArgumentNullException(); yAxis = value; }
+      set { if (value == null) throw new ArgumentNullException(); yAxis.OnChange -= yAxis_OnChange; yAxis = value; yAxis.OnChange += yAxis_OnChange; InvUpd(); }
     }
     /// <summary>Die x-Achse des Koordinatensystems</summary>
     [Description("Die x-Achse des Koordinatensystems")]
@@ -153,7 +153,7 @@ namespace UseFullFunctions.Maths.FunctionPlotter {
     [Browsable(true)]
     public AxisDescription XAxis { //x-Achse
       get { return xAxis; }
-      set { if (value == null) throw new ArgumentNullException(); xAxis = value; }
+      set { if (value == null) throw new ArgumentNullException(); xAxis.OnChange -= yAxis_OnChange; xAxis = value; xAxis.OnChange += yAxis_OnChange; InvUpd(); }
     }
     ///<summary>Ruft die Standartkurve dieses Controls ab, oder legt sie fest.</summary>
     public SimpleCurve StandartCurve {

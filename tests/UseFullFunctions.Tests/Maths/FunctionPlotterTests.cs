@@ -81,6 +81,40 @@ namespace UseFullFunctions.Tests.Maths
 		}
 
 		[Fact]
+		public void CurveWithNoComputableSampleLeavesTheRestDrawn()
+		{
+			FunctionPlotter plotter;
+			using (Host(out plotter))
+			{
+				SimpleCurveComputeHandle none = (s, x) => { throw new ArithmeticException(); };
+				plotter.Curves.Add(new SimpleCurve(none) { Mode = CurveDrawMode.LineList });
+				plotter.Curves.Add(new SimpleCurve(none) { Mode = CurveDrawMode.Curve });
+				using (var bmp = Draw(plotter))
+					Assert.True(Near(bmp, plotter.Width / 2, 20, Color.Black), "y axis");
+			}
+		}
+
+		[Fact]
+		public void ReplacedAxesRepaintAndTheOldOnesNoLonger()
+		{
+			FunctionPlotter plotter;
+			using (Host(out plotter))
+			{
+				AxisDescription oldX = plotter.XAxis, oldY = plotter.YAxis;
+				int paints = 0;
+				plotter.Paint += (s, e) => paints++;
+				plotter.XAxis = new AxisDescription();
+				plotter.YAxis = new AxisDescription();
+				Application.DoEvents();
+				Assert.Equal(2, paints);
+				plotter.XAxis.Zoom = plotter.YAxis.Zoom = 20;
+				oldX.Zoom = oldY.Zoom = 20;
+				Application.DoEvents();
+				Assert.Equal(4, paints);
+			}
+		}
+
+		[Fact]
 		public void EachConverterLabelsItsOwnAxis()
 		{
 			FunctionPlotter plotter;
