@@ -120,12 +120,27 @@ namespace UseFullFunctions.Engines.BinaryMapper
             ContentDescription |= ValueTypeDescription.LoadSaveAble;
             return true;
         }
-        private void SaveAsSerializeAble()
+        private bool SaveAsSerializeAble()
         {
+            // Decided before the items and members are walked: a value written whole must not list its inner values as written
             if (Type.IsSerializable && !DisableSerialisation)
             {
-                ContentDescription |= ValueTypeDescription.SerializeAble;
+                BinaryFormatter fmtter = new BinaryFormatter();
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    try
+                    {
+                        fmtter.Serialize(ms, Value);
+                        BinaryValue = ms.ToArray();
+                        ContentDescription |= ValueTypeDescription.SerializeAble;
+                        return true;
+                    }
+                    catch (SerializationException)
+                    {
+                    }
+                }
             }
+            return false;
         }
         private void SaveAsProperties(BinaryParser p)
         {
@@ -133,7 +148,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
 
             foreach (PropertyInfo pi in pis)
             {
-                if (!pi.CanRead || !pi.CanWrite)
+                if (!pi.CanRead || !pi.CanWrite && !IsKeyValuePair)
                 {
                     continue;
                 }
@@ -241,7 +256,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
         {
             get
             {
-                if (Type.IsClass)
+                if (Type.IsClass || IsKeyValuePair)
                 {
                     return false;
                 }
@@ -256,6 +271,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
                 return true;
             }
         }
+        private bool IsKeyValuePair => Type.IsGenericType && Type.GetGenericTypeDefinition() == typeof(KeyValuePair<,>);
         private bool IsClassUsed(BinaryParser p)
         {
             if (!Type.IsClass)
@@ -335,10 +351,12 @@ namespace UseFullFunctions.Engines.BinaryMapper
                 if (!IsClassUsed(p))
                     if (!SaveAsLoadSaveAble())
                     {
-                        SaveAsEnumerable(p);
-                        SaveAsSerializeAble();
-                        SaveAsProperties(p);
-                        SaveAsFields(p);
+                        if (!SaveAsSerializeAble())
+                        {
+                            SaveAsEnumerable(p);
+                            SaveAsProperties(p);
+                            SaveAsFields(p);
+                        }
                         SaveAsString();
                         SaveAsStructure();
                     }
@@ -347,30 +365,6 @@ namespace UseFullFunctions.Engines.BinaryMapper
         {
             // Fixed types are listed too: the loader looks up their index by name
             SetType(p);
-
-            if (ContentDescription.HasFlag(ValueTypeDescription.SerializeAble))
-            {
-                BinaryFormatter fmtter = new BinaryFormatter();
-                using (MemoryStream ms = new MemoryStream())
-                {
-                    using (BinaryReader r = new BinaryReader(ms))
-                    {
-
-                        try
-                        {
-                            fmtter.Serialize(ms, Value);
-                            ms.Position = 0;
-                            byte[] bits = r.ReadBytes((int)ms.Length);
-                            BinaryValue = bits;
-                            return;
-                        }
-                        catch (SerializationException)
-                        {
-                        }
-                    }
-                }
-            }
-            ContentDescription &= ~ValueTypeDescription.SerializeAble;
 
             foreach (ValueContainer cont in contentContainers)
             {
@@ -448,7 +442,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
             int Size = Marshal.SizeOf(Value);
             byte[] bits = new byte[Size];
             IntPtr Buffer = Marshal.AllocHGlobal(Size);
-            Marshal.StructureToPtr(Value, Buffer, true);
+            Marshal.StructureToPtr(Value, Buffer, false);
             Marshal.Copy(Buffer, bits, 0, Size);
             Marshal.FreeHGlobal(Buffer);
             w.WriteComp(Size);
@@ -748,6 +742,12 @@ namespace UseFullFunctions.Engines.BinaryMapper
         }
         private void BuildContent(BinaryParser p)
         {
+            if (IsKeyValuePair)
+            {
+                // Key and Value are read-only: the pair is built with its (key, value) constructor
+                Value = Activator.CreateInstance(Type, contentContainers.Select((c) => c.BuildValue(p)).ToArray());
+                return;
+            }
             int enumcount = contentLengths[CollectionLengthDescription.Enumerable];
             Value = Type.IsArray ? Array.CreateInstance(Type.GetElementType(), enumcount) : Activator.CreateInstance(Type);
             int fieldscount = contentLengths[CollectionLengthDescription.Fields];

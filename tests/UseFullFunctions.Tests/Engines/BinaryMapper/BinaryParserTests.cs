@@ -48,6 +48,9 @@ namespace UseFullFunctions.Tests.Engines.BinaryMapper
 		public Dictionary<string, int> Serialized;
 		public List<List<int>> Nested;
 		public List<List<Leaf>> NestedLeaves;
+		public List<string> Colors;
+		public string Favourite;
+		public Dictionary<string, Leaf> Leaves;
 	}
 
 	public class Fixed
@@ -153,6 +156,24 @@ namespace UseFullFunctions.Tests.Engines.BinaryMapper
 			Assert.Equal(new[] { "a", "b" }, loaded.Names);
 			Assert.Equal(new[] { 4, 5 }, loaded.Numbers);
 			Assert.Equal(new Dictionary<string, int> { { "x", 1 }, { "y", 2 } }, loaded.Counts);
+		}
+
+		[Fact]
+		public void ValueFirstMetInsideABinaryFormatterMemberLoads()
+		{
+			var colors = new List<string> { "red", "green" };
+			var loaded = RoundTrip(new Collections { Colors = colors, Favourite = colors[0] });
+			Assert.Equal(new[] { "red", "green" }, loaded.Colors);
+			Assert.Equal("red", loaded.Favourite);
+		}
+
+		[Fact]
+		public void DictionaryOfTheCallersClassLoads()
+		{
+			var leaf = new Leaf { X = 1 };
+			var loaded = RoundTrip(new Collections { Leaves = new Dictionary<string, Leaf> { { "a", leaf }, { "b", leaf } } });
+			Assert.Equal(1, loaded.Leaves["a"].X);
+			Assert.Same(loaded.Leaves["a"], loaded.Leaves["b"]);
 		}
 
 		[Fact]
