@@ -191,6 +191,34 @@ namespace UseFullFunctions.Tests.GraficEngine
 		}
 
 		[Fact]
+		public void SegmentsSteppingOutAndStraightBackReturn()
+		{
+			WithMap((map, dir) =>
+			{
+				map.MoveToPosition(new MapPosF(new Point(-1, 0), new PointF()));
+				map.MoveToPosition(new MapPosF(new Point(0, 0), new PointF()));
+				ByteCell.WaitFor(() => Enumerable.Range(0, 16).All(i => map.GetSlot(new Point(i % 4, i / 4)) != null));
+			});
+		}
+
+		[Fact]
+		public void AnEditSurvivesSteppingOutAndStraightBack()
+		{
+			WithMap((map, dir) =>
+			{
+				map.SaveMap();
+				ByteCell.WaitFor(() => Directory.GetFiles(dir).Length == 16 && Directory.GetFiles(dir).All(f => new FileInfo(f).Length == 4 * 5 + 4 + 4 * 3));
+				var pos = new MapPos(new Point(-2, -2), new Point(0, 0));
+				map[pos] = new ByteCell { Value = 42 };
+				map.MoveToPosition(new MapPosF(new Point(1, 0), new PointF()));
+				map.MoveToPosition(new MapPosF(new Point(0, 0), new PointF()));
+				ByteCell.WaitFor(() => map[pos] != null);
+				Assert.Equal(42, map[pos].Value);
+				Assert.Equal(42, File.ReadAllBytes(Path.Combine(dir, "md_-2_-2.rmd"))[4 * 5 + 4]);
+			});
+		}
+
+		[Fact]
 		public void SaveMapReplacesALongerOldFile()
 		{
 			WithMap((map, dir) =>

@@ -72,8 +72,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
             while (!Disposed)
             {
                 // Work on empty slots while a scan is unfinished, after the window has changed, or
-                // when DoUpdate was called. Otherwise fall through to the save queues.
-                if ((AutoUpdateMap && ((i.Y != 4) || UpdatedSegments)) || DoUpdateRealy)
+                // when DoUpdate was called, but only once the segments that left the window are
+                // saved, as one may come straight back. Otherwise fall through to the save queues.
+                if (SaveAndDisposeData.Count == 0 && ((AutoUpdateMap && ((i.Y != 4) || UpdatedSegments)) || DoUpdateRealy))
                 {
                     if (DoUpdateRealy)
                     {
@@ -146,7 +147,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
                             }
 
                         // Skipping the queue work here means loading empty slots takes priority
-                        // over saving for as long as empty slots keep turning up.
+                        // over SaveMap's saves for as long as empty slots keep turning up.
                         continue;
                     }
                 }
@@ -164,6 +165,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
 
                     SaveSegment(seg);
                     DisposeData.Enqueue(seg);
+                    UpdatedSegments = true;
                 }
 
                 // The dequeued segment is not used further, so this only drains the queue.
