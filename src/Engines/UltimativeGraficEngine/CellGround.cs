@@ -107,9 +107,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
                             BufferedImageBrush = MainGraphic.Manager.CreateBrush(StyleParameter);
                             BufferedImage=StyleParameter;
                         }
-                        // Texture fills start at the origin rather than at Offset, so a texture
-                        // ground depends on the Graphics already being positioned at the cell.
-                        g.FillRectangle(BufferedImageBrush, new RectangleF(new Point(0, 0), Size));
+                        g.FillRectangle(BufferedImageBrush, new RectangleF(Offset, Size));
                         break;
                     }
                     if (StyleParameter is  UseFullFunctions.Engines.UltimativeGraficEngine.Ressources.SmartPin)
@@ -122,12 +120,12 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
                             BufferedImageBrush = MainGraphic.Manager.CreateBrush(image);
                             BufferedImage=image;
                         }
-                        g.FillRectangle(BufferedImageBrush, new RectangleF(new Point(0, 0), Size));
+                        g.FillRectangle(BufferedImageBrush, new RectangleF(Offset, Size));
                         break;
                     }
                     if (StyleParameter is Brush)
                     {
-                        g.FillRectangle(StyleParameter, new RectangleF(new Point(0, 0), Size));
+                        g.FillRectangle(StyleParameter, new RectangleF(Offset, Size));
                         break;
                     }
                     break;

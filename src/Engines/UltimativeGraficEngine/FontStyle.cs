@@ -186,7 +186,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
 			FontStyle es = data as FontStyle;
 			OptionsKey ok = group.FindName(prefix + "Color");
 			if (ok != null)
-				es.Color = Color.FromName(ok.GetString());
+				es.Color = Loading.NormalCellLoader.LoadColor(ok.GetString());
 			ok = group.FindName(prefix + "ColorPin");
 			if (ok != null)
 				es.ColorPin = Loading.NormalCellLoader.CreateSmartPin(ok);

@@ -111,6 +111,26 @@ namespace UseFullFunctions.Tests.GraficEngine
 		}
 
 		[Fact]
+		public void TextureGroundOfACellIsDrawnAtTheCell()
+		{
+			// The texture filled from the window's corner, not from the cell's place.
+			var drawn = new System.Threading.ManualResetEventSlim();
+			int frames = 0;
+			EngineRun.Run(EngineRun.Options(), init =>
+			{
+				Cell cell = EngineTests.NewCell(100, 60, 100, 50);
+				cell.Ground.SetStyle(CellGroundStyle.Texture, MainGraphic.Manager.CreateImage(EngineRun.Filled(Color.Blue, 2, 2)));
+				cell.Draw += (s, g) => { if (++frames == 3) drawn.Set(); };
+				init.NewLayer(init.NewSegment("main"), cell);
+			}, form =>
+			{
+				Assert.True(drawn.Wait(5000));
+				Assert.Equal(Color.Blue.ToArgb(), EngineTests.Screen(form, 150, 85).ToArgb());
+				Assert.NotEqual(Color.Blue.ToArgb(), EngineTests.Screen(form, 20, 20).ToArgb());
+			});
+		}
+
+		[Fact]
 		public void MeasureCharInfoGivesEachCharacter()
 		{
 			// The format had no character ranges, and the entries were never stored.

@@ -136,6 +136,29 @@ namespace UseFullFunctions.Tests.GraficEngine
 		}
 
 		[Fact]
+		public void TextBoxLoadsWithItsSegmentBeforeTheSegmentIsActive()
+		{
+			// The constructor ran the EditMode setter, which reads MainGraphic.Active.
+			Write("typed.cell", "Size=100,50\n[TextBox]\nSize=90,25");
+			EngineRun.Initialized(() =>
+			{
+				MainGraphic.ActiveKey = null;
+				Segment segment = SegmentLoaderSystem.LoadSegmentFile(Write("typed.ini", "Segment.Key.Value=typed\nLayer.Count=1\n[Cell]\nLayerIndex=0\nPath=typed.cell\nInitLoad=False"));
+				Assert.IsType<TextBox>(segment[0].Cells.Single().SubElements.Single());
+			});
+		}
+
+		[Fact]
+		public void FontColourTakesAnHtmlColour()
+		{
+			EngineRun.Initialized(() =>
+			{
+				NormalCellLoader loader = LoadCell("[Label(Name=l)]\nFont.Color=#008000", out Cell cell);
+				Assert.Equal(Color.Green.ToArgb(), ((Label)loader.Elements["l"]).Font.Color.ToArgb());
+			});
+		}
+
+		[Fact]
 		public void CellFileCreatesItsElementsByName()
 		{
 			EngineRun.Initialized(() =>

@@ -345,6 +345,19 @@ namespace UseFullFunctions.Tests.GraficEngine
 		}
 
 		[Fact]
+		public void ClickOutsideABoxAfterOneInsideLeavesItsButtons()
+		{
+			// The box's content stayed the active cell and took the next click in window coordinates.
+			int clicked = 0;
+			Run((init, cell) => NewBox(init, 100, 80, 200, 100).Content.SubElements.Add(new Button("in box", new PointF(10, 10), new SizeF(80, 25), b => clicked++)), () =>
+			{
+				EngineTests.Click(form, 120, 130);
+				EngineTests.Click(form, 20, 20);
+			});
+			Assert.Equal(1, clicked);
+		}
+
+		[Fact]
 		public void BoxShownByAButtonPressTakesTheReleaseAndStaysModal()
 		{
 			Box box = null;

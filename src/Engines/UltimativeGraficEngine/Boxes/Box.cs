@@ -186,6 +186,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
 
             Content.DoMUp(p - new SizeF(absoluteOptions.Location).ToSize() -
                 new Size(0, (int)Header.Size.Height), e);
+            MainGraphic.Active.ActiveCell = this;
             return true; // Dont allow anyone else to access the Mouse
         }
     }

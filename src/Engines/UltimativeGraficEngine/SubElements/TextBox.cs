@@ -48,7 +48,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
             Offset = new PointF(5, 5);
             KeyCatcher = new KeyCatcher();
             this.Owner = Owner;
-            EditMode = false;
+            editMode = false;
             EditChar = '_';
             EditDelay = 640;
             SupportedChars = "";
