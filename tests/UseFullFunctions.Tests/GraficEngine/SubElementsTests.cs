@@ -358,6 +358,26 @@ namespace UseFullFunctions.Tests.GraficEngine
 		}
 
 		[Fact]
+		public void ButtonInABoxThatSwitchesTheSegmentLeavesTheNewSegmentsClicks()
+		{
+			// The box took the active cell of the segment its button switched to.
+			int clicked = 0;
+			Run((init, cell) =>
+			{
+				NewBox(init, 100, 80, 200, 100).Content.SubElements.Add(new Button("go", new PointF(10, 10), new SizeF(80, 25), b => MainGraphic.ActiveKey = "second"));
+				Cell other = EngineTests.NewCell(0, 0, 320, 240);
+				other.SubElements.Add(new Button("second", new PointF(110, 120), new SizeF(80, 25), b => clicked++));
+				init.NewLayer(init.NewSegment("second"), other);
+			}, () =>
+			{
+				EngineTests.Click(form, 120, 130);
+				EngineTests.Click(form, 120, 130);
+			});
+			Assert.Equal("second", MainGraphic.ActiveKey);
+			Assert.Equal(1, clicked);
+		}
+
+		[Fact]
 		public void BoxShownByAButtonPressTakesTheReleaseAndStaysModal()
 		{
 			Box box = null;

@@ -118,7 +118,8 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
             if (!(MainGraphic.Active.ActiveCell == this || p.Inner(new RectangleF(absoluteOptions.Location, absoluteOptions.Size))))
                 return true; // Header and Content events are not triggert if the mouse isnt over the Box
 
-            MainGraphic.Active.ActiveCell = this;
+            Segment segment = MainGraphic.Active;
+            segment.ActiveCell = this;
 
             // The point is made box-local; a header hit stops the event before the content sees
             // it.
@@ -132,7 +133,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
             Content.DoMDown(p - new SizeF(absoluteOptions.Location).ToSize() -
                 new Size(0, (int)Header.Size.Height), e);
 
-            MainGraphic.Active.ActiveCell = this;
+            segment.ActiveCell = this;
             return true; // Dont allow anyone else to access the Mouse
         }
 
@@ -180,13 +181,14 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
             if (!p.Inner(new RectangleF(absoluteOptions.Location, absoluteOptions.Size)))
                 return true;
 
-            MainGraphic.Active.ActiveCell = this;
+            Segment segment = MainGraphic.Active;
+            segment.ActiveCell = this;
 
             Content.MakeAbsolute(Options.PortSize - new SizeF(0, Header.Size.Height));
 
             Content.DoMUp(p - new SizeF(absoluteOptions.Location).ToSize() -
                 new Size(0, (int)Header.Size.Height), e);
-            MainGraphic.Active.ActiveCell = this;
+            segment.ActiveCell = this;
             return true; // Dont allow anyone else to access the Mouse
         }
     }
