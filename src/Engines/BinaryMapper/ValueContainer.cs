@@ -256,7 +256,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
         {
             get
             {
-                if (Type.IsClass || IsKeyValuePair)
+                if (Type == null || Type.IsClass || IsKeyValuePair)
                 {
                     return false;
                 }

@@ -66,10 +66,17 @@ namespace UseFullFunctions.Tests.Engines.BinaryMapper
 		public List<Leaf> Items;
 	}
 
+	public struct Spot
+	{
+		public int X;
+		public string Name;
+	}
+
 	public class Values
 	{
 		public Shade Shade { get; set; }
 		public DateTime When { get; set; }
+		public Spot Where;
 	}
 
 	public class BinaryParserTests
@@ -218,6 +225,14 @@ namespace UseFullFunctions.Tests.Engines.BinaryMapper
 			var loaded = RoundTrip(new Values { Shade = Shade.Dark, When = when });
 			Assert.Equal(Shade.Dark, loaded.Shade);
 			Assert.Equal(when, loaded.When);
+		}
+
+		[Fact]
+		public void StructWithANullStringMemberLoads()
+		{
+			var loaded = RoundTrip(new Values { Where = new Spot { X = 3 } });
+			Assert.Equal(3, loaded.Where.X);
+			Assert.Null(loaded.Where.Name);
 		}
 	}
 }
