@@ -123,7 +123,8 @@ namespace UseFullFunctions.Engines.BinaryMapper
         private bool SaveAsSerializeAble()
         {
             // Decided before the items and members are walked: a value written whole must not list its inner values as written
-            if (Type.IsSerializable && !DisableSerialisation)
+            // A value the marshaller cannot lay out (an enum, DateTime) has no form of its own, so [NonSerialized] leaves it here as well
+            if (Type.IsSerializable && (!DisableSerialisation || Type.IsValueType && Type.IsAutoLayout))
             {
                 BinaryFormatter fmtter = new BinaryFormatter();
                 using (MemoryStream ms = new MemoryStream())
@@ -256,7 +257,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
         {
             get
             {
-                if (Type == null || Type.IsClass || IsKeyValuePair)
+                if (Type == null || Type.IsClass || IsKeyValuePair || Type.IsAutoLayout)
                 {
                     return false;
                 }

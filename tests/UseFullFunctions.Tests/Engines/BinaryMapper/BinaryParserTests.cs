@@ -72,6 +72,21 @@ namespace UseFullFunctions.Tests.Engines.BinaryMapper
 		public string Name;
 	}
 
+	public struct Stamp
+	{
+		public DateTime At;
+		public int Count;
+	}
+
+	public class Unwalked
+	{
+		[NonSerialized]
+		public Shade Shade;
+		[NonSerialized]
+		public DateTime When;
+		public Stamp Stamp;
+	}
+
 	public class Values
 	{
 		public Shade Shade { get; set; }
@@ -225,6 +240,17 @@ namespace UseFullFunctions.Tests.Engines.BinaryMapper
 			var loaded = RoundTrip(new Values { Shade = Shade.Dark, When = when });
 			Assert.Equal(Shade.Dark, loaded.Shade);
 			Assert.Equal(when, loaded.When);
+		}
+
+		[Fact]
+		public void NonSerializedEnumsAndDatesAndAStructHoldingADateLoad()
+		{
+			var when = new DateTime(2020, 1, 2, 3, 4, 5).AddTicks(7);
+			var loaded = RoundTrip(new Unwalked { Shade = Shade.Dark, When = when, Stamp = new Stamp { At = when, Count = 4 } });
+			Assert.Equal(Shade.Dark, loaded.Shade);
+			Assert.Equal(when, loaded.When);
+			Assert.Equal(when, loaded.Stamp.At);
+			Assert.Equal(4, loaded.Stamp.Count);
 		}
 
 		[Fact]
