@@ -123,8 +123,8 @@ namespace UseFullFunctions.Engines.BinaryMapper
         private bool SaveAsSerializeAble()
         {
             // Decided before the items and members are walked: a value written whole must not list its inner values as written
-            // A value the marshaller cannot lay out (an enum, DateTime) has no form of its own, so [NonSerialized] leaves it here as well
-            if (Type.IsSerializable && (!DisableSerialisation || Type.IsValueType && Type.IsAutoLayout))
+            // A value the marshaller cannot take whole has no form of its own, so [NonSerialized] leaves it here as well
+            if (Type.IsSerializable && (!DisableSerialisation || IsUnmarshalable))
             {
                 BinaryFormatter fmtter = new BinaryFormatter();
                 using (MemoryStream ms = new MemoryStream())
@@ -257,7 +257,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
         {
             get
             {
-                if (Type == null || Type.IsClass || IsKeyValuePair || Type.IsAutoLayout)
+                if (Type == null || Type.IsClass || IsKeyValuePair || IsUnmarshalable)
                 {
                     return false;
                 }
@@ -273,6 +273,8 @@ namespace UseFullFunctions.Engines.BinaryMapper
             }
         }
         private bool IsKeyValuePair => Type.IsGenericType && Type.GetGenericTypeDefinition() == typeof(KeyValuePair<,>);
+        // The marshaller cannot lay out an enum or DateTime, and narrows a char to one byte
+        private bool IsUnmarshalable => Type.IsValueType && (Type.IsAutoLayout || Type == typeof(char));
         private bool IsClassUsed(BinaryParser p)
         {
             if (!Type.IsClass)

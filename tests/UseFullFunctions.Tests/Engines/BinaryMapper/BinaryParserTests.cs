@@ -78,6 +78,19 @@ namespace UseFullFunctions.Tests.Engines.BinaryMapper
 		public int Count;
 	}
 
+	public struct Letter
+	{
+		public char Sign;
+		public int Count;
+	}
+
+	public class Letters
+	{
+		public Letter Letter;
+		[NonSerialized]
+		public char Alone;
+	}
+
 	public class Unwalked
 	{
 		[NonSerialized]
@@ -251,6 +264,15 @@ namespace UseFullFunctions.Tests.Engines.BinaryMapper
 			Assert.Equal(when, loaded.When);
 			Assert.Equal(when, loaded.Stamp.At);
 			Assert.Equal(4, loaded.Stamp.Count);
+		}
+
+		[Fact]
+		public void LettersBeyondLatin1InAStructOrNonSerializedMemberLoad()
+		{
+			var loaded = RoundTrip(new Letters { Letter = new Letter { Sign = 'Ж', Count = 2 }, Alone = '€' });
+			Assert.Equal('Ж', loaded.Letter.Sign);
+			Assert.Equal(2, loaded.Letter.Count);
+			Assert.Equal('€', loaded.Alone);
 		}
 
 		[Fact]
