@@ -131,6 +131,31 @@ namespace UseFullFunctions.Tests.GraficEngine
 		}
 
 		[Fact]
+		public void ImageFromAFileDrawsAndFreesTheFileWhenDisposed()
+		{
+			// The file stream handed to the bitmap was never closed.
+			string file = Path.GetTempFileName();
+			try
+			{
+				using (Bitmap blue = EngineRun.Filled(Color.Blue, 2, 2))
+					blue.Save(file, System.Drawing.Imaging.ImageFormat.Png);
+				var manager = new GdiGraphicsManager();
+				EGraphics g;
+				Bitmap bmp = EngineRun.Canvas(manager, 10, 10, out g);
+				var image = manager.CreateImage(file);
+				g.DrawImage(image, new RectangleF(0, 0, 5, 5));
+				Assert.Equal(Color.Blue.ToArgb(), bmp.GetPixel(2, 2).ToArgb());
+				image.Dispose();
+				using (File.Open(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+				manager.Dispose();
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
 		public void MeasureCharInfoGivesEachCharacter()
 		{
 			// The format had no character ranges, and the entries were never stored.

@@ -132,6 +132,31 @@ namespace UseFullFunctions.Tests.GraficEngine
 		}
 
 		[Fact]
+		public void PrimaryCatcherLeavesByAnEqualToken()
+		{
+			// The token was compared by reference, so a boxed number never matched and the catcher stayed.
+			var log = new List<string>();
+			var normal = new KeyCatcher();
+			var primary = new KeyCatcher();
+			normal.KPress += c => { log.Add("normal " + c); return true; };
+			primary.KPress += c => { log.Add("primary " + c); return true; };
+			Segment segment = null;
+			EngineRun.Run(EngineRun.Options(), init =>
+			{
+				segment = init.NewSegment("main");
+				init.NewLayer(segment, NewCell(0, 0, 320, 240));
+				segment.KeyManagment.Normal.Add(normal);
+				segment.KeyManagment.Primary.Add(primary, 7);
+			}, form =>
+			{
+				EngineRun.Raise(form, "OnKeyPress", new KeyPressEventArgs('x'));
+				segment.KeyManagment.Primary.Remove(7);
+				EngineRun.Raise(form, "OnKeyPress", new KeyPressEventArgs('y'));
+			});
+			Assert.Equal(new[] { "primary x", "normal y" }, log);
+		}
+
+		[Fact]
 		public void EachSubElementDrawsAndTakesAClick()
 		{
 			var log = new List<string>();

@@ -79,12 +79,12 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Keyboard
         }
         public bool Contains(object Tocken)
         {
-            return list.Exists((kc) => kc.Token == Tocken);
+            return list.Exists((kc) => Equals(kc.Token, Tocken));
         }
 
         public void Remove(object Tocken)
         {
-            list.RemoveAll((k) => k.Token == Tocken);
+            list.RemoveAll((k) => Equals(k.Token, Tocken));
         }
         public void Remove(KeyCatcher catcher)
         {
@@ -97,7 +97,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Keyboard
 
         public void MoveHigher(object Tocken)
         {
-            int index = list.FindIndex((k) => k.Token == Tocken);
+            int index = list.FindIndex((k) => Equals(k.Token, Tocken));
             if (index == -1) return;
             KeyCatcher kc = list[index];
             list.RemoveAt(index);
@@ -113,7 +113,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Keyboard
         }
         public void MoveLower(object Tocken)
         {
-            int index = list.FindIndex((k) => k.Token == Tocken);
+            int index = list.FindIndex((k) => Equals(k.Token, Tocken));
             if (index == -1) return;
             KeyCatcher kc = list[index];
             list.RemoveAt(index);
@@ -129,7 +129,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Keyboard
         }
         public void MoveBottom(object Tocken)
         {
-            int index = list.FindIndex((k) => k.Token == Tocken);
+            int index = list.FindIndex((k) => Equals(k.Token, Tocken));
             if (index == -1) return;
             KeyCatcher kc = list[index];
             list.RemoveAt(index);
@@ -145,7 +145,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Keyboard
         }
         public void MoveTop(object Tocken)
         {
-            int index = list.FindIndex((k) => k.Token == Tocken);
+            int index = list.FindIndex((k) => Equals(k.Token, Tocken));
             if (index == -1) return;
             KeyCatcher kc = list[index];
             list.RemoveAt(index);

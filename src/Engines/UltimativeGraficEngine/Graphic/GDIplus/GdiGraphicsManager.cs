@@ -101,8 +101,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
         public override Engines.UltimativeGraficEngine.Graphic.Image CreateImage(string filepath)
         {
             // The file stream is opened and handed to Bitmap, which needs the stream to stay open
-            // for the bitmap's lifetime.
-            return new GdiImage(this) { image = new Bitmap(System.IO.File.OpenRead(filepath)), path = filepath };
+            // for the bitmap's lifetime; the image closes it when it is disposed.
+            var stream = System.IO.File.OpenRead(filepath);
+            return new GdiImage(this) { image = new Bitmap(stream), path = filepath, stream = stream };
         }
         public override Engines.UltimativeGraficEngine.Graphic.Image CreateImage(System.Drawing.Image image)
         {

@@ -12,6 +12,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
         public System.Drawing.Image image;
         public System.Drawing.Graphics graphics;
         internal string path;
+        internal System.IO.Stream stream;
 
         public GdiImage(GraphicsManager manager) : base(manager)
         {
@@ -36,6 +37,8 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
         {
             base.Dispose();
             image.Dispose();
+            // Only an image loaded from a file holds its stream.
+            stream?.Dispose();
             // The cached Graphics exists only if GetGraphics was called.
             if (graphics != null)
                 graphics.Dispose();
