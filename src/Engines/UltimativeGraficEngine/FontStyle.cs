@@ -37,6 +37,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
 			// Changes the shared Font in place, so every style holding the same Font also changes
 			// size.
 			this.Font.SetSize(Size);
+			this.LastText = null;
 		}
 
 		/// <summary>
@@ -48,6 +49,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
 		private Color LastColor;
 		private Graphic.Brush LastBrush;
 		private string LastText = null;
+		private Graphic.Font LastFont;
 
 		/// <summary>
 		/// Create an FontStyle
@@ -130,11 +132,11 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
 		/// <param name="size">the size - for automatic alligment</param>
 		public void Draw(Graphic.Graphics g, string Text, PointF loc, SizeF size)
 		{
-			// The cache is keyed only on the text; after SetSize or a Font swap the old size is
-			// reused until the text changes.
-			SizeF ss = Text == this.LastText ? this.LastSize : g.MeasureString(Text, this.Font);
+			// The cache is keyed on the text and the Font; SetSize clears it.
+			SizeF ss = Text == this.LastText && this.Font == this.LastFont ? this.LastSize : g.MeasureString(Text, this.Font);
 			this.LastSize = ss;
 			this.LastText = Text;
+			this.LastFont = this.Font;
 			// Left and Top are the enum defaults and keep loc unchanged; a zero size from the
 			// three-argument overload makes Middle and Bottom shift the text up or left by its own
 			// extent.

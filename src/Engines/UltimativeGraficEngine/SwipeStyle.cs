@@ -51,9 +51,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
         {
             float Comp = Maximum - Minimum;
             float V = Value - Minimum;
-            // Equal Minimum and Maximum make Comp zero, giving infinity or NaN; NaN passes both
-            // clamps and reaches the drawing.
-            float Per = V / Comp;
+            // A value at Minimum stands at the first end, also when Minimum equals Maximum and
+            // the division would give NaN; other values over a zero Comp clamp to an end.
+            float Per = V == 0 ? 0 : V / Comp;
             if (Per < 0)
                 Per = 0;
             if (Per > 1)

@@ -32,6 +32,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic
         internal bool Fixed = false;
         public GraphicElement(GraphicsManager manager)
         {
+            // An element the checks below refuse has no events and no manager, so its finalizers
+            // must not run; they are registered again once both are set.
+            GC.SuppressFinalize(this);
             if (manager == null)
                 throw new ArgumentNullException("manager");
             // A manager with a null id skips the backend check entirely.
@@ -40,6 +43,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic
             ResetEvent = new ManualResetEvent(true);
             DisposerEvent = new ManualResetEvent(true);
             Manager = manager;
+            GC.ReRegisterForFinalize(this);
             manager.DisposeWorkerAdd(this);
         }
         public override void Dispose()

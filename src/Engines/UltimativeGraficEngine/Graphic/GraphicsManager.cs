@@ -123,15 +123,18 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic
 			get
 			{
 				Dictionary<string, int> dic = new Dictionary<string, int>();
-				for (int i = 0; i < this.DisposingList.Count; i++)
+				lock (this.LockObject)
 				{
-					string name = this.DisposingList[i].GetType().FullName;
-					if (dic.ContainsKey(name))
+					for (int i = 0; i < this.DisposingList.Count; i++)
 					{
-						dic[name]++;
+						string name = this.DisposingList[i].GetType().FullName;
+						if (dic.ContainsKey(name))
+						{
+							dic[name]++;
+						}
+						else
+							dic.Add(name, 1);
 					}
-					else
-						dic.Add(name, 1);
 				}
 				return dic;
 			}
@@ -244,7 +247,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic
 		public void DisposeWorkerWait(GraphicElement element)
 		{
 			// TickCount is in milliseconds and wraps around after about 24.9 days; the lifetime
-			// check below compares raw values.
+			// check below takes the difference, which stays right across the wrap.
 			element.LastUsed = Environment.TickCount;
 		}
 
@@ -277,11 +280,11 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic
 				}
 				// Example: last used at tick 1000 means the element is freed on the first check
 				// after tick 11000.
-				if (item.LastUsed + DisposeWorkerObjectLiveTime < Environment.TickCount)
+				if (Environment.TickCount - item.LastUsed > DisposeWorkerObjectLiveTime)
 				{
 					// Reset blocks waiters on DisposerEvent during teardown, and WaitOne holds off
-					// disposal until ResetEvent is signalled. The element stays in the list after
-					// it is disposed.
+					// disposal until ResetEvent is signalled. Dispose takes the element out of the
+					// list.
 					item.DisposerEvent.Reset();
 					// Wait for Dynamic-Method end
 					item.ResetEvent.WaitOne();

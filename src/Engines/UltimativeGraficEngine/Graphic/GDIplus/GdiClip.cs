@@ -32,7 +32,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
                 graphics.ResetClip();
             else
             {
+                // The setter copies the region, so the saved one is freed here.
                 graphics.Clip = LastClips[LastClips.Count - 1];
+                LastClips[LastClips.Count - 1].Dispose();
                 LastClips.RemoveAt(LastClips.Count - 1);
             }
         }
