@@ -167,6 +167,50 @@ namespace UseFullFunctions.Tests.GraficEngine
 		}
 
 		[Fact]
+		public void ScaledCellWithAPortOffsetTakesClicksWhereItsButtonIsDrawn()
+		{
+			int clicked = 0;
+			var seen = new List<int>();
+			Run((init, cell) =>
+			{
+				// 200 x 100 on screen show a 100 x 50 port moved by -20,-10: the button at 40,20 (40 x 20)
+				// is drawn at 100 + 2 * (40 - 20), 110 + 2 * (20 - 10), that is x 140..220, y 130..170.
+				Cell port = new Cell(new VisualOptions(new PointF(100, 110), new SizeF(200, 100), new PointF(-20, -10), new SizeF(100, 50)));
+				init.NewLayer(segment, port);
+				port.SubElements.Add(new Button("B", new PointF(40, 20), new SizeF(40, 20), b => clicked++))
+					.Ground.SetStyle(CellGroundStyle.SingleColor, Color.Red);
+			}, () =>
+			{
+				Frames();
+				Assert.Equal(Color.Red.ToArgb(), EngineTests.Screen(form, 210, 134).ToArgb());
+				EngineTests.Click(form, 210, 134);
+				seen.Add(clicked);
+				EngineTests.Click(form, 230, 175);
+				seen.Add(clicked);
+			});
+			Assert.Equal(new[] { 1, 1 }, seen);
+		}
+
+		[Fact]
+		public void ScaledCellWithAPortOffsetCutsItsButtonsAtItsEdge()
+		{
+			Run((init, cell) =>
+			{
+				// The same view shows the port from x 20 on: a button at 0,30 (30 x 10) would lie at
+				// x 60..120, y 150..170, and only its part from the view's left edge at x 100 shows.
+				Cell port = new Cell(new VisualOptions(new PointF(100, 110), new SizeF(200, 100), new PointF(-20, -10), new SizeF(100, 50)));
+				init.NewLayer(segment, port);
+				port.SubElements.Add(new Button("", new PointF(0, 30), new SizeF(30, 10)))
+					.Ground.SetStyle(CellGroundStyle.SingleColor, Color.Blue);
+			}, () =>
+			{
+				Frames();
+				Assert.Equal(Color.Blue.ToArgb(), EngineTests.Screen(form, 110, 160).ToArgb());
+				Assert.NotEqual(Color.Blue.ToArgb(), EngineTests.Screen(form, 80, 160).ToArgb());
+			});
+		}
+
+		[Fact]
 		public void ListBoxBarDragScrollsAndItemsTakeClicksWhereTheyShow()
 		{
 			ListBox list = null;

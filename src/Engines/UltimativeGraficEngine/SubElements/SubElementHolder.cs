@@ -20,13 +20,13 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
 
         /// <summary>
         /// Maps a point from parent coordinates into the view's port space: remove the view's
-        /// location and port offset, then scale by port size over view size. Example: location 100,
-        /// offset 0, view width 200, port width 400 turns x=150 into x=100.
+        /// location, scale by port size over view size, then remove the port offset. Example:
+        /// location 100, offset 0, view width 200, port width 400 turns x=150 into x=100.
         /// </summary>
         internal bool MDown(VisualOptions vo, Vector2 p, MouseEvents e)
         {
-            var pf = (PointF)p - new SizeF(vo.Location) - new SizeF(vo.PortOffset);
-            pf = new PointF(pf.X * vo.PortSize.Width / vo.Size.Width, pf.Y * vo.PortSize.Height / vo.Size.Height);
+            var pf = (PointF)p - new SizeF(vo.Location);
+            pf = new PointF(pf.X * vo.PortSize.Width / vo.Size.Width - vo.PortOffset.X, pf.Y * vo.PortSize.Height / vo.Size.Height - vo.PortOffset.Y);
             p = (Vector2)Point.Round(pf);
             // Elements are asked in list order and the first one that returns true consumes the
             // event, so later elements never see it.
@@ -37,8 +37,8 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
         }
         internal bool MMove(VisualOptions vo, Vector2 p, MouseEvents e)
         {
-            var pf = (PointF)p - new SizeF(vo.Location) - new SizeF(vo.PortOffset);
-            pf = new PointF(pf.X * vo.PortSize.Width / vo.Size.Width, pf.Y * vo.PortSize.Height / vo.Size.Height);
+            var pf = (PointF)p - new SizeF(vo.Location);
+            pf = new PointF(pf.X * vo.PortSize.Width / vo.Size.Width - vo.PortOffset.X, pf.Y * vo.PortSize.Height / vo.Size.Height - vo.PortOffset.Y);
             p = (Vector2)Point.Round(pf);
             for (int i = 0; i < this.Count; i++)
                 if (this[i].DoMMove(p, e))
@@ -47,8 +47,8 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
         }
         internal bool MUp(VisualOptions vo, Vector2 p, MouseEvents e)
         {
-            var pf = (PointF)p - new SizeF(vo.Location) - new SizeF(vo.PortOffset);
-            pf = new PointF(pf.X * vo.PortSize.Width / vo.Size.Width, pf.Y * vo.PortSize.Height / vo.Size.Height);
+            var pf = (PointF)p - new SizeF(vo.Location);
+            pf = new PointF(pf.X * vo.PortSize.Width / vo.Size.Width - vo.PortOffset.X, pf.Y * vo.PortSize.Height / vo.Size.Height - vo.PortOffset.Y);
             p = (Vector2)Point.Round(pf);
             for (int i = 0; i < this.Count; i++)
                 if (this[i].DoMUp(p, e))
@@ -82,7 +82,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
                 if (this[i].EnableClip)
                     g.Clip.AppendClip(GetRect(vo, this[i].Location, this[i].Size));
                 else
-                    g.Clip.AppendClip(new RectangleF(vo.PortOffset, vo.PortSize));
+                    g.Clip.AppendClip(new RectangleF(-vo.PortOffset.X, -vo.PortOffset.Y, vo.PortSize.Width, vo.PortSize.Height));
                 this[i].DoDraw(g);
                 g.Clip.RemoveClip();
             }
@@ -150,24 +150,24 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
         }
 
         /// <summary>
-        /// Cuts an element rectangle to the visible port window [PortOffset, PortSize - PortOffset]
-        /// on each axis. Example: offset X 10, element X 4 width 20 gives X 10 width 14. The result
+        /// Cuts an element rectangle to the visible port window [-PortOffset, PortSize - PortOffset]
+        /// on each axis. Example: offset X -10, element X 4 width 20 gives X 10 width 14. The result
         /// is not clamped, so it can end with negative width.
         /// </summary>
         private RectangleF GetRect(VisualOptions vo, PointF p, SizeF s)
         {
             var r = new RectangleF(p, s);
-            if (vo.PortOffset.X > p.X)
+            if (-vo.PortOffset.X > p.X)
             {
-                r.X = vo.PortOffset.X;
-                r.Width -= vo.PortOffset.X - p.X;
+                r.X = -vo.PortOffset.X;
+                r.Width -= -vo.PortOffset.X - p.X;
             }
             if (vo.PortSize.Width - vo.PortOffset.X < p.X + s.Width)
                 r.Width -= p.X + s.Width - vo.PortSize.Width + vo.PortOffset.X;
-            if (vo.PortOffset.Y > p.Y)
+            if (-vo.PortOffset.Y > p.Y)
             {
-                r.Y = vo.PortOffset.Y;
-                r.Height -= vo.PortOffset.Y - p.Y;
+                r.Y = -vo.PortOffset.Y;
+                r.Height -= -vo.PortOffset.Y - p.Y;
             }
             if (vo.PortSize.Height - vo.PortOffset.Y < p.Y + s.Height)
                 r.Height -= p.Y + s.Height - vo.PortSize.Height + vo.PortOffset.Y;
