@@ -89,8 +89,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
 
         bool TextBox_MMove(Vector2 p, MouseEvents e)
         {
-            // The eye hit area is a square of side Size.Height at the right end of the box.
-            if (MaskChars&& ExtraFunctions.Inner(p, new RectangleF(Location.X + Size.Width - Size.Height, Location.Y, Size.Height, Size.Height)))
+            // The eye hit area is the square of side Size.Height where the eye is drawn, left of the
+            // quarter-height inset at the right end of the box.
+            if (MaskChars&& ExtraFunctions.Inner(p, new RectangleF(Location.X + Size.Width - Size.Height / 4 - Size.Height, Location.Y, Size.Height, Size.Height)))
             {
                 ShowEye=true;
                 return true;
@@ -103,7 +104,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
             // Any click anywhere turns edit mode on inside the box and off outside it. Only a click
             // inside is consumed, so elements after this box still get the others.
             EditMode = ExtraFunctions.Inner(p, new RectangleF(Location.X, Location.Y, Size.Width, Size.Height));
-            if (MaskChars && ExtraFunctions.Inner(p, new RectangleF(Location.X + Size.Width - Size.Height, Location.Y, Size.Height, Size.Height)))
+            if (MaskChars && ExtraFunctions.Inner(p, new RectangleF(Location.X + Size.Width - Size.Height / 4 - Size.Height, Location.Y, Size.Height, Size.Height)))
             {
                 ShowPasswordChars = true;
             }
@@ -191,10 +192,10 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
                     EditMode = false;
                     return true;
                 }
-                if (MaxLength != 0 && MaxLength <= _Text.Length)
+                if (MaxLength != 0 && MaxLength < _Text.Length + Environment.NewLine.Length)
                     return true;
 
-                // Newline adds two characters, and this can push the length one past MaxLength.
+                // The newline is added only where all of its characters fit within MaxLength.
                 _Text += Environment.NewLine;
                 if (TextChanged != null)
                     TextChanged(this);
@@ -204,7 +205,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
             {
                 if (_Text.Length == 0)
                     return true;
-                _Text = _Text.Remove(_Text.Length - 1);
+                _Text = _Text.Remove(_Text.Length - (_Text.EndsWith(Environment.NewLine, StringComparison.Ordinal) ? Environment.NewLine.Length : 1));
                 if (TextChanged != null)
                     TextChanged(this);
                 return true;
