@@ -136,6 +136,28 @@ namespace UseFullFunctions.Tests.GraficEngine
 		}
 
 		[Fact]
+		public void SegmentFileWithAnUnknownKeyTypeGivesNoSegment()
+		{
+			Write("known.ini", "Segment.Key.Value=known\nLayer.Count=1");
+			string unknown = Write("unknown.ini", "Segment.Key.Type=No.Such.KeyType\nSegment.Key.Value=unknown\nLayer.Count=1");
+			var worker = new Worker { SegmentKey = "known" };
+			SegmentLoaderSystem.SegmentWorker.Add(worker);
+			try
+			{
+				EngineRun.Initialized(() =>
+				{
+					Assert.Null(SegmentLoaderSystem.LoadSegmentFile(unknown));
+					Assert.Equal(new object[] { "known" }, SegmentLoaderSystem.LoadSegmentDirectory(dir, false).Select(s => s.Key));
+				});
+			}
+			finally
+			{
+				SegmentLoaderSystem.SegmentWorker.Remove(worker);
+			}
+			Assert.Equal(new[] { "segment 1" }, worker.Seen);
+		}
+
+		[Fact]
 		public void TextBoxLoadsWithItsSegmentBeforeTheSegmentIsActive()
 		{
 			// The constructor ran the EditMode setter, which reads MainGraphic.Active.
@@ -229,6 +251,18 @@ namespace UseFullFunctions.Tests.GraficEngine
 			store.DefaultUpdater = new Updater();
 			Assert.Equal("made 1", store.GetEntry(pin).Data);
 			Assert.Equal(1UL, store.RessourceCount);
+		}
+
+		[Fact]
+		public void RessourceStoreDisposedAsIDisposableDisposesItsData()
+		{
+			var data = new MemoryStream();
+			var store = new RessourceManager<MemoryStream>();
+			store.AddEntry(1, 1, data, 1);
+			using ((IDisposable)store)
+			{
+			}
+			Assert.False(data.CanRead);
 		}
 
 		[Fact]

@@ -102,6 +102,9 @@ namespace UseFullFunctions.Tests.GraficEngine
 			Assert.True(p == new MapPosF(new Point(1, -1), new PointF(1.5f, 14.5f)));
 			Assert.Equal(new SizeF(30.5f, 0), MapPosF.DistSize(new MapPosF(new Point(1, 0), new PointF(2.5f, 0)), new MapPosF(new Point(3, 0), new PointF(1, 0)), new Size(16, 16)));
 			Assert.True((MapPos)new MapPosF(new Point(0, 0), new PointF(1.2f, -1.2f)) == new MapPos(new Point(0, 0), new Point(2, -1)));
+			p = new MapPosF(new Point(0, 0), new PointF(-0.5f, 2.5f));
+			p.Optimize(new Size(16, 16));
+			Assert.True(p == new MapPosF(new Point(-1, 0), new PointF(15.5f, 2.5f)));
 		}
 
 		[Fact]
@@ -215,6 +218,76 @@ namespace UseFullFunctions.Tests.GraficEngine
 				ByteCell.WaitFor(() => map[pos] != null);
 				Assert.Equal(42, map[pos].Value);
 				Assert.Equal(42, File.ReadAllBytes(Path.Combine(dir, "md_-2_-2.rmd"))[4 * 5 + 4]);
+			});
+		}
+
+		[Fact]
+		public void AMoveWaitsForTheSegmentBeingLoadedSoALiveEditStays()
+		{
+			WithMap((map, dir) =>
+			{
+				var path = map.GetSegmentLocationPath;
+				var entered = new ManualResetEvent(false);
+				var moved = new ManualResetEvent(false);
+				bool scanned = false, armed = false;
+				// Holds the worker when it looks up segment (-2,-2) to load it, until the map has moved.
+				map.GetSegmentLocationPath = p =>
+				{
+					if (p == new Point(2, 1))
+						scanned = true;
+					if (armed && p == new Point(-2, -2))
+					{
+						armed = false;
+						entered.Set();
+						moved.WaitOne(1000);
+					}
+					return path(p);
+				};
+				map.SaveMap();
+				ByteCell.WaitFor(() => Directory.GetFiles(dir).Length == 16 && Directory.GetFiles(dir).All(f => new FileInfo(f).Length == 4 * 5 + 4 + 4 * 3));
+				map.MoveToPosition(new MapPosF(new Point(1, 0), new PointF()));
+				ByteCell.WaitFor(() => scanned);
+				var pos = new MapPos(new Point(-1, -2), new Point(0, 0));
+				map[pos] = new ByteCell { Value = 42 };
+				armed = true;
+				map.MoveToPosition(new MapPosF(new Point(0, 0), new PointF()));
+				Assert.True(entered.WaitOne(5000));
+				map.MoveToPosition(new MapPosF(new Point(1, 0), new PointF()));
+				moved.Set();
+				Thread.Sleep(300);
+				Assert.Equal(new Point(-1, -2), map.GetSlot(new Point(0, 0)).Location);
+				Assert.Equal(42, map[pos].Value);
+			});
+		}
+
+		[Fact]
+		public void ACorruptSegmentFileStaysEmptyAndIsClosed()
+		{
+			WithMap((map, dir) =>
+			{
+				map.MoveToPosition(new MapPosF(new Point(40, 40), new PointF()));
+				ByteCell.WaitFor(() => Directory.GetFiles(dir, "md_*.rmd").Length == 16 && Directory.GetFiles(dir).All(f => new FileInfo(f).Length == 4 * 5 + 4 + 4 * 3));
+				var path = Path.Combine(dir, "md_-2_-2.rmd");
+				File.WriteAllBytes(path, new byte[6]);
+				map.MoveToPosition(new MapPosF(new Point(0, 0), new PointF()));
+				ByteCell.WaitFor(() => Enumerable.Range(1, 15).All(i => map.GetSlot(new Point(i % 4, i / 4)) != null));
+				Assert.Null(map.GetSlot(new Point(0, 0)));
+				File.WriteAllBytes(path, new byte[0]);
+			});
+		}
+
+		[Fact]
+		public void DisposeLetsTheSegmentBeingSavedFinish()
+		{
+			WithMap((map, dir) =>
+			{
+				var write = map.WriteBinaryDataToFile;
+				var started = new ManualResetEvent(false);
+				map.WriteBinaryDataToFile = (d, w) => { started.Set(); Thread.Sleep(300); write(d, w); };
+				map.SaveMap();
+				Assert.True(started.WaitOne(5000));
+				map.Dispose();
+				Assert.Equal(4 * 5 + 4 + 4 * 3, new FileInfo(Path.Combine(dir, "md_-2_-2.rmd")).Length);
 			});
 		}
 

@@ -136,9 +136,22 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Loading
 
             // Not found to iterate over loaded assemblies
             foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-                foreach (Type type in assembly.GetTypes())
-                    if (type.FullName == name)
+            {
+                // An assembly with an unresolvable dependency still gives the types it could load
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (System.Reflection.ReflectionTypeLoadException e)
+                {
+                    types = e.Types;
+                }
+
+                foreach (Type type in types)
+                    if (type != null && type.FullName == name)
                         return type;
+            }
 
             // Not found
             return null;

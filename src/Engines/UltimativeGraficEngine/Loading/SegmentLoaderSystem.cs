@@ -31,9 +31,10 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Loading
         {
             // Create file loader
             SegmentLoader file_loader = new SegmentLoader();
-            // Load can return null when the key type is not found; the key lookup right after
-            // would then throw.
+            // Load returns null when the key type is not found; such a file loads nothing.
             Segment segment = file_loader.Load(path);
+            if (segment == null)
+                return null;
 
             // Segment finisched, send set methods to segment-worker
             List<iSegementWorker> workers = segmentWorker.FindAll(sw => sw.SegmentKey.Equals(segment.Key));
@@ -83,6 +84,8 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Loading
             foreach (String file in Directory.GetFiles(directory))
                 if (Path.GetExtension(file).ToLower().EndsWith("ini"))
                     segmentList.Add(LoadSegmentFile(file));
+            // A file whose key type is not found gives no segment
+            segmentList.RemoveAll(segment => segment == null);
 
             // when needed load segments from subdirectories
             if (includeSubdirectories)

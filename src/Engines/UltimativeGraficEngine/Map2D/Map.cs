@@ -74,94 +74,118 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
                 // Work on empty slots while a scan is unfinished, after the window has changed, or
                 // when DoUpdate was called, but only once the segments that left the window are
                 // saved, as one may come straight back. Otherwise fall through to the save queues.
-                if (SaveAndDisposeData.Count == 0 && ((AutoUpdateMap && ((i.Y != 4) || UpdatedSegments)) || DoUpdateRealy))
+                // MoveToPosition waits on this lock, so the window neither changes nor gets new
+                // segments to save while the worker scans it and loads a segment into it.
+                lock (SaveAndDisposeData)
                 {
-                    if (DoUpdateRealy)
+                    if (SaveAndDisposeData.Count == 0 && ((AutoUpdateMap && ((i.Y != 4) || UpdatedSegments)) || DoUpdateRealy))
                     {
-                        UpdatedSegments = true;
-                        DoUpdateRealy = false;
-                    }
-
-                    bool nullfound = false;
-
-                    Point nullpos = new Point();
-
-                    if (UpdatedSegments)
-                    {
-                        i = new Point(0, 0);
-                        UpdatedSegments = false;
-                    }
-
-                    // Scan the 4×4 window row by row, with x running fastest, starting at slot i.
-                    // When x wraps from 3 to 0, y advances, so the loop ends once y reaches 4.
-                    for (int x = i.X, y = i.Y; y < 4; x = ((x + 1 == 4) ? 0 : x + 1), y += (x == 0) ? 1 : 0)
-                    {
-                        if (RealMap[x, y] == null)
+                        if (DoUpdateRealy)
                         {
-                            nullfound = true;
-                            nullpos = new Point(x, y);
-
-                            // Resume the next scan at the slot after the empty one. After slot
-                            // (3,3) this gives (0,4), which stops automatic scanning until
-                            // UpdatedSegments is set again.
-                            i = new Point((x + 1 == 4) ? 0 : x + 1, y + ((x + 1 == 4) ? 1 : 0));
-
-                            break;
+                            UpdatedSegments = true;
+                            DoUpdateRealy = false;
                         }
-                    }
 
-                    if (nullfound)
-                    {
-                        bool setnearchunk = false;
-                        bool loadappunk = false;
+                        bool nullfound = false;
 
-                        for (int x = 0, y = 0; y < 4; x = ((x + 1 == 4) ? 0 : x + 1), y += (x == 0) ? 1 : 0)
+                        Point nullpos = new Point();
+
+                        if (UpdatedSegments)
                         {
-                            if (RealMap[x, y] != null)
+                            i = new Point(0, 0);
+                            UpdatedSegments = false;
+                        }
+
+                        // Scan the 4×4 window row by row, with x running fastest, starting at slot i.
+                        // When x wraps from 3 to 0, y advances, so the loop ends once y reaches 4.
+                        for (int x = i.X, y = i.Y; y < 4; x = ((x + 1 == 4) ? 0 : x + 1), y += (x == 0) ? 1 : 0)
+                        {
+                            if (RealMap[x, y] == null)
                             {
-                                // The segment for the empty slot is the first occupied slot's
-                                // segment shifted by the slot offset. For example, with slot (1,1)
-                                // holding segment (5,5), empty slot (3,1) maps to segment (7,5).
-                                var reladdx = nullpos.X - x;
-                                var reladdy = nullpos.Y - y;
+                                nullfound = true;
+                                nullpos = new Point(x, y);
 
-                                if (File.Exists(GetSegmentLocationPath(new Point(RealMap[x, y].Location.X + reladdx, RealMap[x, y].Location.Y + reladdy))))
-                                {
-                                    LoadSegment(new Point(RealMap[x, y].Location.X + reladdx, RealMap[x, y].Location.Y + reladdy), false);
-                                    loadappunk = true;
-                                }
+                                // Resume the next scan at the slot after the empty one. After slot
+                                // (3,3) this gives (0,4), which stops automatic scanning until
+                                // UpdatedSegments is set again.
+                                i = new Point((x + 1 == 4) ? 0 : x + 1, y + ((x + 1 == 4) ? 1 : 0));
 
-                                setnearchunk = true;
                                 break;
                             }
                         }
 
-                        // With the whole window empty, slot (2,2) is treated as segment (0,0).
-                        // Empty slot (0,0) therefore asks for segment (-2,-2) and places it in
-                        // that slot.
-                        if (!setnearchunk)
-                            if (File.Exists(GetSegmentLocationPath(new Point(nullpos.X - 2, nullpos.Y - 2))))
+                        if (nullfound)
+                        {
+                            bool setnearchunk = false;
+                            bool loadappunk = false;
+
+                            for (int x = 0, y = 0; y < 4; x = ((x + 1 == 4) ? 0 : x + 1), y += (x == 0) ? 1 : 0)
                             {
-                                LoadSegment(new Point(nullpos.X - 2, nullpos.Y - 2), false, nullpos.X, nullpos.Y);
-                                loadappunk = true;
+                                if (RealMap[x, y] != null)
+                                {
+                                    // The segment for the empty slot is the first occupied slot's
+                                    // segment shifted by the slot offset. For example, with slot (1,1)
+                                    // holding segment (5,5), empty slot (3,1) maps to segment (7,5).
+                                    var reladdx = nullpos.X - x;
+                                    var reladdy = nullpos.Y - y;
+
+                                    if (File.Exists(GetSegmentLocationPath(new Point(RealMap[x, y].Location.X + reladdx, RealMap[x, y].Location.Y + reladdy))))
+                                    {
+                                        // A file that cannot be read leaves its slot empty.
+                                        try
+                                        {
+                                            LoadSegment(new Point(RealMap[x, y].Location.X + reladdx, RealMap[x, y].Location.Y + reladdy), false);
+                                        }
+                                        catch
+                                        {
+
+                                        }
+                                        loadappunk = true;
+                                    }
+
+                                    setnearchunk = true;
+                                    break;
+                                }
                             }
 
-                        // Skipping the queue work here means loading empty slots takes priority
-                        // over SaveMap's saves for as long as empty slots keep turning up.
-                        continue;
+                            // With the whole window empty, slot (2,2) is treated as segment (0,0).
+                            // Empty slot (0,0) therefore asks for segment (-2,-2) and places it in
+                            // that slot.
+                            if (!setnearchunk)
+                                if (File.Exists(GetSegmentLocationPath(new Point(nullpos.X - 2, nullpos.Y - 2))))
+                                {
+                                    try
+                                    {
+                                        LoadSegment(new Point(nullpos.X - 2, nullpos.Y - 2), false, nullpos.X, nullpos.Y);
+                                    }
+                                    catch
+                                    {
+
+                                    }
+                                    loadappunk = true;
+                                }
+
+                            // Skipping the queue work here means loading empty slots takes priority
+                            // over SaveMap's saves for as long as empty slots keep turning up.
+                            continue;
+                        }
                     }
                 }
 
                 if (SaveData.Count > 0)
                 {
-                    var seg = SaveData.Dequeue();
+                    MapSegment<T> seg;
+                    lock (SaveData)
+                        seg = SaveData.Dequeue();
 
                     SaveSegment(seg);
                 }
 
                 if (SaveAndDisposeData.Count > 0)
                 {
-                    var seg = SaveAndDisposeData.Dequeue();
+                    MapSegment<T> seg;
+                    lock (SaveAndDisposeData)
+                        seg = SaveAndDisposeData.Dequeue();
 
                     SaveSegment(seg);
                     DisposeData.Enqueue(seg);
@@ -346,7 +370,8 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
                     var t = RealMap[x, y];
 
                     if (t != null)
-                        SaveData.Enqueue(t);
+                        lock (SaveData)
+                            SaveData.Enqueue(t);
                 }
         }
 
@@ -360,42 +385,47 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
 
                 if(addx!=0||addy!=0)
                 {
-                    var uploadtomap = new MapSegment<T>[4, 4];
-
-                    for (int x = 0, y = 0; y < 4; x = ((x + 1 == 4) ? 0 : x + 1), y += (x == 0) ? 1 : 0)
+                    // The background thread takes and places segments under the same lock, so none
+                    // is placed in the old window while the new one is built.
+                    lock (SaveAndDisposeData)
                     {
-                        // Segments that would land outside the 4×4 window are not carried over.
-                        if ((x + addx < 0 || x + addx >= 4) || (y + addy < 0 || y + addy >= 4)) continue;
+                        var uploadtomap = new MapSegment<T>[4, 4];
 
-                        uploadtomap[x + addx, y + addy] = RealMap[x, y];
-                    }
-
-                    // Any old segment that has no place in the shifted window is queued to be
-                    // saved and then released by the background thread.
-                    for (int x = 0; x < 4; x++)
-                        for (int y = 0; y < 4; y++)
+                        for (int x = 0, y = 0; y < 4; x = ((x + 1 == 4) ? 0 : x + 1), y += (x == 0) ? 1 : 0)
                         {
-                            var t = RealMap[x, y];
-                            bool cont = false;
+                            // Segments that would land outside the 4×4 window are not carried over.
+                            if ((x + addx < 0 || x + addx >= 4) || (y + addy < 0 || y + addy >= 4)) continue;
 
-                            for (int x2 = 0, y2 = 0; y2 < 4; x2 = ((x2 + 1 == 4) ? 0 : x2 + 1), y2 += (x2 == 0) ? 1 : 0)
-                            {
-                                if (uploadtomap[x2, y2] == t)
-                                {
-                                    cont = true;
-                                    break;
-                                }
-                            }
-
-                            if (cont) continue;
-
-                            SaveAndDisposeData.Enqueue(t);
+                            uploadtomap[x + addx, y + addy] = RealMap[x, y];
                         }
 
-                    RealMap = uploadtomap;
-                    // Makes the background thread rescan from slot (0,0) so that the empty slots
-                    // left by the shift get loaded.
-                    UpdatedSegments = true;
+                        // Any old segment that has no place in the shifted window is queued to be
+                        // saved and then released by the background thread.
+                        for (int x = 0; x < 4; x++)
+                            for (int y = 0; y < 4; y++)
+                            {
+                                var t = RealMap[x, y];
+                                bool cont = false;
+
+                                for (int x2 = 0, y2 = 0; y2 < 4; x2 = ((x2 + 1 == 4) ? 0 : x2 + 1), y2 += (x2 == 0) ? 1 : 0)
+                                {
+                                    if (uploadtomap[x2, y2] == t)
+                                    {
+                                        cont = true;
+                                        break;
+                                    }
+                                }
+
+                                if (cont) continue;
+
+                                SaveAndDisposeData.Enqueue(t);
+                            }
+
+                        RealMap = uploadtomap;
+                        // Makes the background thread rescan from slot (0,0) so that the empty slots
+                        // left by the shift get loaded.
+                        UpdatedSegments = true;
+                    }
                 }
             }
 
@@ -417,37 +447,51 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
             var fs = new FileStream(GetSegmentLocationPath(Segment), FileMode.Open);
             var br = new BinaryReader(fs);
 
-            var seg = ReadBinaryDataFromFile(br);
-            var map = LoadRealMapFromData(seg);
+            MapSegmentData seg;
+            MapSegment<T> map;
 
-            br.Dispose();
-            fs.Dispose();
-
-            if (deleteOld)
-                RealMap[targetIfNothingFoundX, targetIFNothingFoundY] = map;
-            else
+            // A file that cannot be read is closed before the error goes on.
+            try
             {
-                bool setnearchunk = false;
+                seg = ReadBinaryDataFromFile(br);
+                map = LoadRealMapFromData(seg);
+            }
+            finally
+            {
+                br.Dispose();
+                fs.Dispose();
+            }
 
-                for(int x=0,y=0;y<4;x=((x+1==4)?0:x+1),y+=(x==0)?1:0)
-                {
-                    if (RealMap[x, y] != null)
-                    {
-                        var reladdx = map.Location.X - RealMap[x, y].Location.X;
-                        var reladdy = map.Location.Y - RealMap[x, y].Location.Y;
-
-                        // A segment whose relative position falls outside the window is read but
-                        // not stored.
-                        if (x + reladdx >= 0 && x + reladdx < 4 && y + reladdy >= 0 && y + reladdy < 4)
-                            RealMap[x + reladdx, y + reladdy] = map;
-
-                        setnearchunk = true;
-                        break;
-                    }
-                }
-
-                if (!setnearchunk)
+            // Placed under the lock MoveToPosition takes, so the slot is found in the current
+            // window.
+            lock (SaveAndDisposeData)
+            {
+                if (deleteOld)
                     RealMap[targetIfNothingFoundX, targetIFNothingFoundY] = map;
+                else
+                {
+                    bool setnearchunk = false;
+
+                    for(int x=0,y=0;y<4;x=((x+1==4)?0:x+1),y+=(x==0)?1:0)
+                    {
+                        if (RealMap[x, y] != null)
+                        {
+                            var reladdx = map.Location.X - RealMap[x, y].Location.X;
+                            var reladdy = map.Location.Y - RealMap[x, y].Location.Y;
+
+                            // A segment whose relative position falls outside the window is read but
+                            // not stored.
+                            if (x + reladdx >= 0 && x + reladdx < 4 && y + reladdy >= 0 && y + reladdy < 4)
+                                RealMap[x + reladdx, y + reladdy] = map;
+
+                            setnearchunk = true;
+                            break;
+                        }
+                    }
+
+                    if (!setnearchunk)
+                        RealMap[targetIfNothingFoundX, targetIFNothingFoundY] = map;
+                }
             }
         }
         /// <summary>
@@ -466,24 +510,29 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
             var str = new FileStream(path, FileMode.Create);
             var w = new BinaryWriter(str);                    
             
-            // With ForceSaveMap set, write errors reach the caller. Otherwise they are ignored and
-            // the streams are still closed.
-            if (ForceSaveMap)
-                WriteBinaryDataToFile(msd, w);
-            else
+            // With ForceSaveMap set, write errors reach the caller. Otherwise they are ignored.
+            // Either way the streams are closed.
+            try
             {
-                try
-                {
+                if (ForceSaveMap)
                     WriteBinaryDataToFile(msd, w);
-                }
-                catch
+                else
                 {
+                    try
+                    {
+                        WriteBinaryDataToFile(msd, w);
+                    }
+                    catch
+                    {
 
+                    }
                 }
             }
-
-            w.Dispose();
-            str.Dispose();
+            finally
+            {
+                w.Dispose();
+                str.Dispose();
+            }
         }
 
         public MapSegment<T> GetSlot(Point Slot)
@@ -638,12 +687,13 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
         }
 
         /// <summary>
-        /// Background work stops here, and queued saves that have not run yet are not written.
+        /// Background work stops here once the segment in hand is done, and queued saves that have
+        /// not run yet are not written.
         /// </summary>
         public void Dispose()
         {
             Disposed = true;
-            BGWorker.Abort();
+            BGWorker.Join();
         }
 
         #region Events

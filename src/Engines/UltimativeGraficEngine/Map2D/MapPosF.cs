@@ -24,9 +24,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
         /// </summary>
         public void Optimize(Size SegmentSize)
         {
-            // Truncate rounds toward zero, so for a negative cell like -1.5 the fraction kept is
-            // -0.5.
-            Point intcp = Point.Truncate(CellPos);
+            // Rounds down, as MapPos.Optimize does, so the fraction kept lies in [0, 1): a cell of
+            // -1.5 keeps 0.5 and a cell of -0.5 moves into the previous segment.
+            Point intcp = new Point((int)Math.Floor(CellPos.X), (int)Math.Floor(CellPos.Y));
             PointF fr = CellPos - new SizeF(intcp);
             MapPos cp = new MapPos(SegmentPos, intcp);
             cp.Optimize(SegmentSize);

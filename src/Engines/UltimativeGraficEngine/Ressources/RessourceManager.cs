@@ -21,9 +21,10 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Ressources
         }
 
         /// <summary>
-        /// Hides the base Dispose, so a call through the base type will not run this cleanup.
+        /// Overrides the base Dispose, so a call through the base type or IDisposable runs this
+        /// cleanup too.
         /// </summary>
-        public new void Dispose()
+        public override void Dispose()
         {
             foreach (KeyValuePair<int, Dictionary<int, RessourceSlot<T>>> k in Ressources)
             {
@@ -34,6 +35,8 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Ressources
             }
 
             Ressources.Clear();
+
+            base.Dispose();
         }
 
         /// <summary>
