@@ -42,6 +42,8 @@ namespace UseFullFunctions.Controls.Digits
             // Every Digit change repaints the whole control, so double buffering keeps the redraw
             // from flickering.
             this.DoubleBuffered = true;
+            // A new size rescales every segment, so the whole control is repainted.
+            this.ResizeRedraw = true;
         }
 
         public Digit Digit
@@ -74,6 +76,7 @@ namespace UseFullFunctions.Controls.Digits
             set
             {
                 inactiveColor = value;
+                Invalidate();
             }
         }
 

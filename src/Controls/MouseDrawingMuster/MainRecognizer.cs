@@ -202,7 +202,7 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
                     }
                 }
             //результаты распознавания
-            if (Pattern.Matchings != null)
+            if (this.Matching != null && this.Matching.Count > 0)
             {
                 // At most four rows are drawn, at y 20, 40, 60 and 80, each holding the summed
                 // score, its share of SumScore as a percentage and the name; with scores 3 and 1,
@@ -259,6 +259,9 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
             // example A comes first and SumScore becomes 1.4.
             Matching.Sort((t1, t2) => t2.Item2.CompareTo(t1.Item2));
             SumScore = Matching.Sum(t => t.Item2);
+            // With no samples there is no winner, and ViewText stays as it is.
+            if (Matching.Count == 0)
+                return;
 			//Изменение текста сверху
             if (GraphInfo.Exists(gi => gi.GraphName == Matching[0].Item1))
             {

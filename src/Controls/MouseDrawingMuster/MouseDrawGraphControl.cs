@@ -127,7 +127,8 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
 		/// <summary>
 		/// Slides the test stroke over the pattern at every start offset and keeps the best
 		/// product. Each product starts at 100 and is multiplied by each node's Resemblance. Each
-		/// test node past the pattern's end halves it, so extra corners lower the score.
+		/// test node past the pattern's end, and each place an offset runs off the stroke's end,
+		/// halves it, so extra corners lower the score.
 		/// </summary>
 		public static double CheckNew(Graph origpattern, Graph origtest)
 		{
@@ -141,9 +142,13 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
 					for (int n = 0; n < testc.Nodes.Count  - 1; n++)
 					{
 						// Offsets run off the end instead of wrapping, because an open stroke has
-						// no closing segment.
+						// no closing segment; each place run off halves like an extra node, so every
+						// offset multiplies the same number of factors.
 						if (n + i >= testc.Nodes.Count - 1)
+						{
+							rsm *= 0.5;
 							continue;
+						}
 						if (n >= origpattern.Nodes.Count)
 						{
 							rsm *= 0.5;
@@ -435,7 +440,8 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
 						else
 							next1 = Nodes[Nodes.Count - 1 - i];
 
-						prv.Length += Nodes[i].DistanceFrom(prv) + Nodes[i].Length;
+						// The previous node's length already spans the gap to the removed one.
+						prv.Length += Nodes[i].Length;
 						prv.SetAngle(prv2, next1);
 
 						Nodes[(i - 1 + Nodes.Count) % Nodes.Count].SetAngle(Nodes[(i - 2 + Nodes.Count) % Nodes.Count],

@@ -290,9 +290,11 @@ namespace UseFullFunctions.Integration.Options
                     // is parsed, the text is cut past the separator and i is reset to -1, so after
                     // the loop's increment the scan restarts at index 0 of the shorter string. For
                     // a=1;b=2 this parses a=1 and then continues on b=2.
-                    if (source[i] == ';' && source[i - 1] != '\\')
+                    if (source[i] == ';' && (i == 0 || source[i - 1] != '\\'))
                     {
-                        attributes.Add(kp.Parse(source.Remove(i)));
+                        // An empty attribute, as in a=1;;b=2, adds nothing, like a trailing ';'.
+                        if (i > 0)
+                            attributes.Add(kp.Parse(source.Remove(i)));
                         source = source.Substring(i + 1);
                         i = -1;
                     }

@@ -183,8 +183,7 @@ namespace UseFullFunctions.Maths.Fraktal
 				{
 					ProgressString = str;
 					// The event is raised on the painting thread.
-					if (AValueChanged != null)
-						AValueChanged();
+					AValueChanged?.Invoke();
 				}
 			}
 		}
@@ -221,8 +220,7 @@ namespace UseFullFunctions.Maths.Fraktal
 				if (Status != value)
 				{
 					Status = value;
-					if (AValueChanged != null)
-						AValueChanged();
+					AValueChanged?.Invoke();
 				}
 			}
 		}
@@ -253,8 +251,7 @@ namespace UseFullFunctions.Maths.Fraktal
 				if (value != TilesCount)
 				{
 					TilesCount = value;
-					if (AValueChanged != null)
-						AValueChanged();
+					AValueChanged?.Invoke();
 				}
 			}
 		}
@@ -275,8 +272,8 @@ namespace UseFullFunctions.Maths.Fraktal
 			status = 1;
 			// Both bounds start at the current origin, so the box always contains the start point.
 			minPoint = maxPoint = new PointF(g.Transform.OffsetX, g.Transform.OffsetY);
-			// The starting transform is restored only when painting completes. An early return
-			// through enabled leaves g rotated and translated.
+			// The starting transform is restored when painting completes or is stopped through
+			// enabled.
 			Matrix origin = g.Transform;
 			// The whole expansion is computed before drawing; a large maxDepth can take a long
 			// time or run out of memory. Depth errors and undefined literals throw here, after
@@ -311,10 +308,14 @@ namespace UseFullFunctions.Maths.Fraktal
 					maxPoint.Y = Math.Max(maxPoint.Y, g.Transform.OffsetY);
 					// Ranges from 0 up to (Count-1)/Count, so the string never reaches "100%".
 					Progress = (float)i / (float)fraktal.Count;
-					// enabled is checked once per element. Setting it to false stops painting and
-					// leaves Status at 1.
+					// enabled is checked once per element. Setting it to false stops painting,
+					// restores the starting transform and sets Status back to 0.
 					if (!enabled)
+					{
+						g.Transform = origin;
+						status = 0;
 						return;
+					}
 				}
 			// The transform is restored before status changes to 2, so listeners see the original
 			// transform.
@@ -382,9 +383,13 @@ namespace UseFullFunctions.Maths.Fraktal
 					// not only after literals.
 					if (delay != 0)
 						Thread.Sleep(delay);
-					// An early stop leaves the transform changed and Status at 1.
+					// An early stop restores the transform and sets Status back to 0.
 					if (!enabled)
+					{
+						g.Transform = origin;
+						status = 0;
 						return;
+					}
 				}
 			g.Transform = origin;
 			status = 2;
@@ -439,9 +444,13 @@ namespace UseFullFunctions.Maths.Fraktal
 					// The delay applies after every element, not only after literals.
 					if (delay != 0)
 						Thread.Sleep(delay);
-					// An early stop leaves the transform changed and Status at 1.
+					// An early stop restores the transform and sets Status back to 0.
 					if (!enabled)
+					{
+						g.Transform = origin;
+						status = 0;
 						return;
+					}
 				}
 			g.Transform = origin;
 			status = 2;

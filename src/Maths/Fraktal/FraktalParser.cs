@@ -104,9 +104,8 @@ namespace UseFullFunctions.Maths.Fraktal
                                 break;
                             case "angle":
                                 angleFound = true;
-                                // Only whole numbers pass here, although Parse reads the angle as
-                                // a float.
-                                if (!int.TryParse(value, out int angle))
+                                // Read as a float, as Parse reads the angle.
+                                if (!float.TryParse(value, out float angle))
                                     errors.Add("Line " + line + " Value: A valid number is expected");
                                 break;
                             case "length":

@@ -18,11 +18,11 @@ namespace UseFullFunctions.Maths.Fraktal
 		/// </summary>
 		/// <param name="fm1">The first value</param>
 		/// <param name="fm2">The second value</param>
-		/// <returns>Always true</returns>
+		/// <returns>true if both are turns or both are null</returns>
 		public static bool operator ==(FraktalTurn fm1, FraktalTurn fm2)
 		{
-			// Every turn is equivalent, so any two compare equal, including null operands.
-			return true;
+			// Every turn is equivalent, so any two compare equal; null equals only null.
+			return (((object)fm1) == null) == (((object)fm2) == null);
 		}
 
 		/// <summary>
@@ -30,11 +30,10 @@ namespace UseFullFunctions.Maths.Fraktal
 		/// </summary>
 		/// <param name="ft1">The first value</param>
 		/// <param name="ft2">The second value</param>
-		/// <returns>Always false</returns>
+		/// <returns>true if the two objects are NOT equal</returns>
 		public static bool operator !=(FraktalTurn ft1, FraktalTurn ft2)
 		{
-			// Returns false even when one side is null, mirroring the == operator above.
-			return false;
+			return !(ft1 == ft2);
 		}
 
 		/// <summary>

@@ -28,10 +28,11 @@ namespace UseFullFunctions.Maths.FunctionPlotter
         {
             Point P = Point.Round(owner.GetPoint(offx, offy));
 
-            // v is the lower sample bound and mv the upper one; inversion swaps which edge
-            // supplies each, so the loops below still run upward from v to mv.
-            double v = ReComp(x.Inverted ? 0 : Size.Width, Size.Width, x.Zoom, offx);
-            double mv = ReComp(x.Inverted ? Size.Width : 0, Size.Width, x.Zoom, offx);
+            // v is the lower sample bound and mv the upper one. Inversion only flips the sign of
+            // the argument passed to Compute, so the sampled range is the same either way and
+            // the loops below run upward from v to mv.
+            double v = ReComp(Size.Width, Size.Width, x.Zoom, offx);
+            double mv = ReComp(0, Size.Width, x.Zoom, offx);
 
 
             // Iterating a snapshot keeps the loop valid if the collection changes while drawing.

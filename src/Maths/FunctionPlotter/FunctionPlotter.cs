@@ -162,8 +162,9 @@ namespace UseFullFunctions.Maths.FunctionPlotter {
         // Replaces the previous standard curve in Curves rather than adding a second one.
         if (standartCurve != null)
           Curves.Remove(standartCurve);
-        // A null value is added to Curves as well.
-        Curves.Add(standartCurve = value);
+        // A null value only clears the standard curve.
+        if ((standartCurve = value) != null)
+          Curves.Add(standartCurve);
       }
     }
 

@@ -52,9 +52,9 @@ namespace UseFullFunctions.Web.HtmlDom
                     break;
                 read += count;
             }
-            // The whole buffer is decoded and replaces any previous Html.
-            this.Document.Html = HtmlDomParser.DefaultEncoding.GetString(source);
-            return readlength;
+            // The bytes read are decoded and replace any previous Html.
+            this.Document.Html = HtmlDomParser.DefaultEncoding.GetString(source, 0, read);
+            return read;
         }
 
         public override byte[] GetSourcePart(long start, long length)

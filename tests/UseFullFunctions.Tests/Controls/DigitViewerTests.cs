@@ -57,6 +57,22 @@ namespace UseFullFunctions.Tests.Controls
 		}
 
 		[Fact]
+		public void ResizingRepaintsTheWholeFigure()
+		{
+			using (var form = new Form { ClientSize = new Size(300, 300) })
+			{
+				var viewer = new DigitViewer { Size = new Size(100, 200) };
+				form.Controls.Add(viewer);
+				form.Show();
+				Application.DoEvents();
+				var invalid = Rectangle.Empty;
+				viewer.Invalidated += (s, e) => invalid = Rectangle.Union(invalid, e.InvalidRect);
+				viewer.Size = new Size(50, 100);
+				Assert.Equal(viewer.ClientRectangle, invalid);
+			}
+		}
+
+		[Fact]
 		public void StandartConverterMapsDigitsAndLettersInEitherCase()
 		{
 			var converter = new StandartConverter();

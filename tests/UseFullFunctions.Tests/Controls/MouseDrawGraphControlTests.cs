@@ -72,6 +72,49 @@ namespace UseFullFunctions.Tests.Controls
 		}
 
 		[Fact]
+		public void WithoutSamplesNothingWinsAndDrawingGoesOn()
+		{
+			var recognizer = new MainRecognizer();
+			foreach (var p in Triangle) recognizer.AddNode(new Vector2(p.X, p.Y));
+			recognizer.ProcessData();
+			Assert.Empty(recognizer.Matching);
+			Assert.Equal("", recognizer.ViewText);
+			using (var bmp = new Bitmap(300, 300))
+			using (var g = Graphics.FromImage(bmp))
+				recognizer.Draw(g);
+		}
+
+		[Fact]
+		public void CloseNodeMergesWithoutCountingItsGapTwice()
+		{
+			var graph = new Graph();
+			foreach (var p in new[] { new Vector2(0, 0), new Vector2(100, 0), new Vector2(104, 3), new Vector2(100, 100), new Vector2(0, 100) })
+				graph.Nodes.Add(new Node(p));
+			graph.Process(new Graph[0]);
+			Assert.Equal(4, graph.Nodes.Count);
+			// the merged side runs 100 + 5 to the close node, then about 97 on to the corner
+			var side = graph.Nodes.Single(n => n.Position.X == 100 && n.Position.Y == 0).Length;
+			var other = graph.Nodes.Single(n => n.Position.X == 100 && n.Position.Y == 100).Length;
+			Assert.Equal((5 + Math.Sqrt(16 + 97 * 97)) / 100, side / other, 2);
+		}
+
+		[Fact]
+		public void AStrokeMatchedFromALateStartIsNoPerfectMatch()
+		{
+			// three sides of a square and a straight tail: from its fourth node on, only one node
+			// lies against the square's first, a perfect fit
+			var test = new Graph();
+			foreach (var p in new[] { new Vector2(0, 100), new Vector2(0, 0), new Vector2(100, 0), new Vector2(100, 100), new Vector2(100, 200) })
+				test.Nodes.Add(new Node(p));
+			test.FinishNew();
+			test.NormLength();
+			var square = Graph.CreateSquare();
+			square.FinishNew();
+			square.NormLength();
+			Assert.True(Graph.CheckNew(square, test) < 50);
+		}
+
+		[Fact]
 		public void SavedPatternsLoadIntoANewRecognizer()
 		{
 			var saved = new MainRecognizer();

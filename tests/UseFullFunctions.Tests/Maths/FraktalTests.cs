@@ -28,6 +28,15 @@ namespace UseFullFunctions.Tests.Maths
 		}
 
 		[Fact]
+		public void TurnsEqualEachOtherButNotNull()
+		{
+			FraktalTurn turn = new FraktalTurn(), none = null;
+			Assert.True(turn == new FraktalTurn() && none == null);
+			Assert.True(turn != null && none != turn);
+			Assert.False(turn == null);
+		}
+
+		[Fact]
 		public void ParseAndExpand()
 		{
 			var fraktal = new FraktalParser().Parse(Koch);

@@ -64,6 +64,35 @@ namespace UseFullFunctions.Tests.Maths
 		}
 
 		[Fact]
+		public void InvertedXAxisMirrorsTheCurve()
+		{
+			FunctionPlotter plotter;
+			using (Host(out plotter))
+			{
+				plotter.Curves.Add(new SimpleCurve((s, x) => Math.Sign(x)) { Color = Color.Red, Width = 2 });
+				plotter.XAxis.Inverted = true;
+				plotter.XAxis.Zoom = plotter.YAxis.Zoom = 40;
+				// world x > 0 lies left of the centre, where the step is at y = 1
+				using (var bmp = Draw(plotter))
+					Assert.True(Near(bmp, plotter.Width / 2 - 60, plotter.Height / 2 - 40, Color.Red) && Near(bmp, plotter.Width / 2 + 60, plotter.Height / 2 + 40, Color.Red));
+			}
+		}
+
+		[Fact]
+		public void ClearingTheStandardCurveLeavesAxesDrawn()
+		{
+			FunctionPlotter plotter;
+			using (Host(out plotter))
+			{
+				plotter.StandartCurve = new SimpleCurve((s, x) => 1) { Color = Color.Red };
+				plotter.StandartCurve = null;
+				Assert.Empty(plotter.Curves);
+				using (var bmp = Draw(plotter))
+					Assert.True(Near(bmp, plotter.Width / 2, 20, Color.Black) && !Near(bmp, 20, plotter.Height / 2 - 10, Color.Red));
+			}
+		}
+
+		[Fact]
 		public void SettingOffsetRepaintsAfterFirstPaint()
 		{
 			FunctionPlotter plotter;

@@ -97,6 +97,15 @@ namespace UseFullFunctions.Tests.Web
 		}
 
 		[Fact]
+		public void DataSourceReadsOnlyWhatTheStreamHolds()
+		{
+			var body = HtmlDomParser.DefaultEncoding.GetBytes("<p>Hello <b>world</b></p>");
+			var read = new HtmlDomDataSource(new HtmlDomDocument());
+			Assert.Equal(body.Length, read.ReadFromStream(new MemoryStream(body), 64));
+			Assert.Equal(HtmlDomParser.ParseHtml("<p>Hello <b>world</b></p>").Html, read.Document.Html);
+		}
+
+		[Fact]
 		public void VoidElementsTakeNoEndTag()
 		{
 			var doc = HtmlDomParser.ParseHtml("<p>a<br>b<IMG src=x.png><hr/>c</p>");
