@@ -137,15 +137,15 @@ namespace UseFullFunctions.Engines.BinaryMapper
             // encoding.
             var byteCount = encoding.GetMaxByteCount(1);
 
-            var dcp = this.CodePage.ToArray();
+            var chars = this.CodePage.ToArray();
             // The count is written with WriteComp and read back with ReadCompInt32, so the two
             // must stay paired.
-            writer.WriteComp(dcp.Length); // save the count of chars in the codepage.
-            for (int i = 0; i < dcp.Length; i++)
+            writer.WriteComp(chars.Length); // save the count of chars in the codepage.
+            for (int i = 0; i < chars.Length; i++)
             {
                 // A fresh zeroed buffer per character leaves any unused slot bytes as zero.
                 var bytes = new byte[byteCount];
-                encoding.GetBytes(new char[] { dcp[i] }, 0, 1, bytes, 0);
+                encoding.GetBytes(new char[] { chars[i] }, 0, 1, bytes, 0);
                 writer.Write(bytes);
             }
         }
@@ -174,10 +174,10 @@ namespace UseFullFunctions.Engines.BinaryMapper
             // The loop runs one step past the last character so that the end value 0 is written.
             for (int i = 0; i <= text.Length; i++)
             {
-                var num = i < text.Length ? this.CodePage.IndexOf(text[i]) + 1 : CodePageCompressor.ENDCHARNUM; // get codepage position (null is end of string)
+                var position = i < text.Length ? this.CodePage.IndexOf(text[i]) + 1 : CodePageCompressor.ENDCHARNUM; // get codepage position (null is end of string)
                 for (int x = 0; x < ubits; x++)
                 {
-                    int bit = (num >> x) & 1; // get bit x
+                    int bit = (position >> x) & 1; // get bit x
                     bit <<= shift; // shift to bit to save in 
                     b |= (byte)bit; // write bit
                     shift++;
@@ -196,9 +196,9 @@ namespace UseFullFunctions.Engines.BinaryMapper
                 writer.Write(b);
         }
 
-        public String LoadString(Stream target)
+        public String LoadString(Stream source)
         {
-            var reader = new BinaryReader(target);
+            var reader = new BinaryReader(source);
 
             String rvalue = "";
 
@@ -209,7 +209,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
             var ubits = this.UsedBits; // total number of bits used to save a string position
             while (true) // read a single char
             {
-                int num = 0;
+                int position = 0;
                 int mul = 1;
                 for (int i = 0; i < ubits; i++)
                 {
@@ -219,21 +219,21 @@ namespace UseFullFunctions.Engines.BinaryMapper
                         b = reader.ReadByte();
                     }
                     // Bits are taken from each byte starting at bit 0.
-                    var c = 1 << shift; // gets the value which indicates the bit to read
-                    if ((b & c) != 0) // reads the current bit
-                        num = num | mul; // if the bit is true the bit is saved
+                    var mask = 1 << shift; // gets the value which indicates the bit to read
+                    if ((b & mask) != 0) // reads the current bit
+                        position = position | mul; // if the bit is true the bit is saved
                     shift++;
                     // The value is built from its lowest bit upward: with 3 bits and bits read as
-                    // 1, 0, 1, num becomes 1 + 4 = 5.
+                    // 1, 0, 1, position becomes 1 + 4 = 5.
                     mul = mul << 1; // shift the unit
                 }
 
                 // The result is built only up to the end value; any other value v maps back to
                 // CodePage[v - 1].
-                if (num == CodePageCompressor.ENDCHARNUM) // char null means end of stream
+                if (position == CodePageCompressor.ENDCHARNUM) // char null means end of stream
                     return rvalue;
                 else
-                    rvalue += this.CodePage[num - 1];
+                    rvalue += this.CodePage[position - 1];
             }
         }
 

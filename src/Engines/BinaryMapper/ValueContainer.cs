@@ -337,8 +337,8 @@ namespace UseFullFunctions.Engines.BinaryMapper
         private static System.Type ExpandTypeName(BinaryParser p, string typename)
         {
             // A name without assembly is looked up in the AlwaysLoadedAssembys, where CompressTypeName left it out
-            return System.Type.GetType(typename, null, (a, n, i) => a != null ? a.GetType(n, false, i) : AppDomain.CurrentDomain.GetAssemblies()
-                .Where((asm) => p.AlwaysLoadedAssembys.Contains(asm.GetName().Name)).Select((asm) => asm.GetType(n, false, i)).FirstOrDefault((t) => t != null), true);
+            return System.Type.GetType(typename, null, (assembly, name, ignoreCase) => assembly != null ? assembly.GetType(name, false, ignoreCase) : AppDomain.CurrentDomain.GetAssemblies()
+                .Where((asm) => p.AlwaysLoadedAssembys.Contains(asm.GetName().Name)).Select((asm) => asm.GetType(name, false, ignoreCase)).FirstOrDefault((t) => t != null), true);
         }
 
         internal void SaveValue(BinaryParser p, object value)
@@ -634,7 +634,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
                         Type ty = fixtype.Type == null ? fi.FieldType : fixtype.Type;
                         string name = CompressTypeName(p, ty.AssemblyQualifiedName);
 
-                        Type enumty = fixtype.EnumType == null ? null : fixtype.EnumType;
+                        Type enumty = fixtype.EnumType;
 
                         cont.TypeIndex = p.UsedTypes.IndexOf(name);
                         cont.ClientEnumType = enumty;
@@ -654,7 +654,7 @@ namespace UseFullFunctions.Engines.BinaryMapper
                         Type ty = fixtype.Type == null ? pi.PropertyType : fixtype.Type;
                         string name = CompressTypeName(p, ty.AssemblyQualifiedName);
 
-                        Type enumty = fixtype.EnumType == null ? null : fixtype.EnumType;
+                        Type enumty = fixtype.EnumType;
 
                         cont.TypeIndex = p.UsedTypes.IndexOf(name);
                         cont.ClientEnumType = enumty;
