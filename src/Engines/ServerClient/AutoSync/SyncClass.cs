@@ -102,7 +102,7 @@ namespace UseFullFunctions.Engines.ServerClient.AutoSync
 
             // Example: 40,000 bytes / 16,384 = 2.44, rounded up to 3 parts. Empty data gives 0
             // parts, and no message is built.
-            var parts = (int)Math.Ceiling((double)(data.Count / (float)SyncClass.DATASETMAXSIZE));
+            var parts = (int)Math.Ceiling(data.Count / (float)SyncClass.DATASETMAXSIZE);
             for (int i = 0; i < parts; i++)
             {
                 // fills the Syncmessage data
@@ -115,10 +115,10 @@ namespace UseFullFunctions.Engines.ServerClient.AutoSync
                 // 40,000 bytes, part 3 starts at 32,768 and holds 7,232 bytes.
                 smd.DatasetBytes = data.GetRange(i * SyncClass.DATASETMAXSIZE, ((i + 1) * SyncClass.DATASETMAXSIZE >= data.Count ? data.Count - (i * SyncClass.DATASETMAXSIZE) : (SyncClass.DATASETMAXSIZE))).ToArray();
 
-                var u = new SyncMessage();
-                u.ClientData.SetSerializeAble(smd);
-                u.Type = SyncMessageType.SingleDatasetChanged;
-                this.Manager.Send(u);
+                var message = new SyncMessage();
+                message.ClientData.SetSerializeAble(smd);
+                message.Type = SyncMessageType.SingleDatasetChanged;
+                this.Manager.Send(message);
             }
         }
 
