@@ -94,10 +94,10 @@ namespace UseFullFunctions.Maths.Fraktal
 				List<FraktalLiteral> used = new List<FraktalLiteral>();
 				foreach (var definition in this)
 				{
-					var litr = definition.Therm.UsedLiterals;
-					foreach(var ltr in litr)
-						if(!used.Contains(ltr))
-							used.Add(ltr);
+					var thermLiterals = definition.Therm.UsedLiterals;
+					foreach(var literal in thermLiterals)
+						if(!used.Contains(literal))
+							used.Add(literal);
 				}
 				return used.ToArray();
 			}
@@ -148,13 +148,10 @@ namespace UseFullFunctions.Maths.Fraktal
 			if (restDepth == 0)
 				return therm;
 			FraktalTherm ret = new FraktalTherm();
-			Predicate<FraktalDefinition> predicate = null;
 			for (int i = 0; i < therm.Count; i++)
 				if (therm[i] is FraktalLiteral)
 				{
-					if (predicate == null)
-						predicate = fd => (fd.Literal == therm[i] as FraktalLiteral);
-					var def = Find(predicate);
+					var def = Find(fd => (fd.Literal == therm[i] as FraktalLiteral));
 					if (def == null)
 						throw new FormatException("Literal " + (therm[i] as FraktalLiteral).Value + " not found");
 					// Each literal is replaced by a copy of its rule's elements, so the output

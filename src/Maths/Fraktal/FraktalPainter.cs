@@ -307,7 +307,7 @@ namespace UseFullFunctions.Maths.Fraktal
 					maxPoint.X = Math.Max(maxPoint.X, g.Transform.OffsetX);
 					maxPoint.Y = Math.Max(maxPoint.Y, g.Transform.OffsetY);
 					// Ranges from 0 up to (Count-1)/Count, so the string never reaches "100%".
-					Progress = (float)i / (float)fraktal.Count;
+					Progress = (float)i / fraktal.Count;
 					// enabled is checked once per element. Setting it to false stops painting,
 					// restores the starting transform and sets Status back to 0.
 					if (!enabled)
@@ -366,7 +366,7 @@ namespace UseFullFunctions.Maths.Fraktal
 					maxPoint.X = Math.Max(maxPoint.X, g.Transform.OffsetX);
 					maxPoint.Y = Math.Max(maxPoint.Y, g.Transform.OffsetY);
 					// Progress never reaches "100%", the same as in the first overload.
-					Progress = (float)i / (float)fraktal.Count;
+					Progress = (float)i / fraktal.Count;
 					if (buffer != null)
 					{
 						try
@@ -437,7 +437,7 @@ namespace UseFullFunctions.Maths.Fraktal
 					minPoint.Y = Math.Min(minPoint.Y, g.Transform.OffsetY);
 					maxPoint.X = Math.Max(maxPoint.X, g.Transform.OffsetX);
 					maxPoint.Y = Math.Max(maxPoint.Y, g.Transform.OffsetY);
-					Progress = (float)i / (float)fraktal.Count;
+					Progress = (float)i / fraktal.Count;
 					// repaint runs synchronously once per element, on the painting thread.
 					if (repaint != null)
 						repaint();

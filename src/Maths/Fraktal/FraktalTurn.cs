@@ -16,13 +16,13 @@ namespace UseFullFunctions.Maths.Fraktal
 		/// <summary>
 		/// Compares two <see cref="FraktalTurn"/>s
 		/// </summary>
-		/// <param name="fm1">The first value</param>
-		/// <param name="fm2">The second value</param>
+		/// <param name="ft1">The first value</param>
+		/// <param name="ft2">The second value</param>
 		/// <returns>true if both are turns or both are null</returns>
-		public static bool operator ==(FraktalTurn fm1, FraktalTurn fm2)
+		public static bool operator ==(FraktalTurn ft1, FraktalTurn ft2)
 		{
 			// Every turn is equivalent, so any two compare equal; null equals only null.
-			return (((object)fm1) == null) == (((object)fm2) == null);
+			return (((object)ft1) == null) == (((object)ft2) == null);
 		}
 
 		/// <summary>
