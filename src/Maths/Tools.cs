@@ -8,7 +8,7 @@ namespace UseFullFunctions.Maths {
     public static class GraphicTools {
       public enum WorldTransformationType {
         Linear = 0,
-        Square = 0x001,
+        Square = 1,
         InfintyTransformation = 2,
       }
     }

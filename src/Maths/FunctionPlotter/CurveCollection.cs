@@ -71,7 +71,7 @@ namespace UseFullFunctions.Maths.FunctionPlotter
 
                         break;
                     case CurveDrawMode.SingleLines:
-                        Nullable<PointF> lf = null;
+                        PointF? lf = null;
 
                         while (st <= mv)
                         {

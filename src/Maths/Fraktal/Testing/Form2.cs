@@ -73,11 +73,11 @@ namespace UseFullFunctions.Maths.Fraktal.Testing {
 		}
 
 		private void UpdateLast() {
-			var mm = zuletztGeöffnetToolStripMenuItem.DropDownItems;
-			mm.Clear();
+			var items = zuletztGeöffnetToolStripMenuItem.DropDownItems;
+			items.Clear();
 			// Each item shows only the file name, while Tag carries the full path that n_Click
 			// reads back.
-			mm.AddRange((Last.ConvertAll<ToolStripMenuItem>((string s) => {
+			items.AddRange((Last.ConvertAll<ToolStripMenuItem>((string s) => {
 				ToolStripMenuItem m = new ToolStripMenuItem();
 				m.Text = new FileInfo(s).Name;
 				m.Tag = s;
