@@ -11,7 +11,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
     /// </summary>
     public sealed class Segment
     {
-        private Action<Size> ableresizeable;
+        private Action<Size> displayResized;
 
         private object key;
 
@@ -97,8 +97,8 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
         /// </summary>
         public void DoResize(Size ns)
         {
-            if (ableresizeable != null)
-                ableresizeable(ns);
+            if (displayResized != null)
+                displayResized(ns);
 
             for (int i = 0; i < LayerCount; i++)
                 Layer[i].DoResize(ns);
@@ -111,29 +111,29 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
         {
             add
             {
-                Action<Size> DC = this.ableresizeable;
+                Action<Size> current = this.displayResized;
                 Action<Size> assumed;
                 do
                 {
-                    assumed = DC;
-                    Action<Size> value2 = (Action<Size>)Delegate.Combine(assumed, value);
-                    DC = System.Threading.Interlocked.CompareExchange<Action<Size>>(
-                    ref this.ableresizeable, value2, assumed);
+                    assumed = current;
+                    Action<Size> updated = (Action<Size>)Delegate.Combine(assumed, value);
+                    current = System.Threading.Interlocked.CompareExchange<Action<Size>>(
+                    ref this.displayResized, updated, assumed);
                 }
-                while ((object)DC != (object)assumed);
+                while ((object)current != (object)assumed);
             }
             remove
             {
-                Action<Size> DC = this.ableresizeable;
+                Action<Size> current = this.displayResized;
                 Action<Size> assumed;
                 do
                 {
-                    assumed = DC;
-                    Action<Size> value2 = (Action<Size>)Delegate.Remove(assumed, value);
-                    DC = System.Threading.Interlocked.CompareExchange<Action<Size>>(
-                    ref this.ableresizeable, value2, assumed);
+                    assumed = current;
+                    Action<Size> updated = (Action<Size>)Delegate.Remove(assumed, value);
+                    current = System.Threading.Interlocked.CompareExchange<Action<Size>>(
+                    ref this.displayResized, updated, assumed);
                 }
-                while ((object)DC != (object)assumed);
+                while ((object)current != (object)assumed);
             }
         }
     }
