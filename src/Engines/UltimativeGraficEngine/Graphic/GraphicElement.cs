@@ -15,11 +15,11 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic
         internal ManualResetEvent ResetEvent = null;
         internal ManualResetEvent DisposerEvent = null;
 
-        GraphicsManager sg;
+        GraphicsManager manager;
 
         protected abstract bool SupportGraphicsId(string id);
-        public GraphicsManager Manager { get => sg; 
-            protected set => sg = value; }
+        public GraphicsManager Manager { get => manager; 
+            protected set => manager = value; }
 
 
         /// <summary>

@@ -147,10 +147,10 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic
 		{
 			get
 			{
-				Dictionary<string, int> ii = this.DisposeWorkerItemAnalysis;
+				Dictionary<string, int> analysis = this.DisposeWorkerItemAnalysis;
 				StringBuilder sb = new StringBuilder();
-				for (int i = 0; i < ii.Count; i++)
-					sb.AppendFormat("{0}: {1}\r\n", ii.ElementAt(i).Key, ii.ElementAt(i).Value);
+				for (int i = 0; i < analysis.Count; i++)
+					sb.AppendFormat("{0}: {1}\r\n", analysis.ElementAt(i).Key, analysis.ElementAt(i).Value);
 				return sb.ToString();
 			}
 		}

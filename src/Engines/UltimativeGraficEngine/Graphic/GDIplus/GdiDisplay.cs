@@ -28,7 +28,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
                 {
                     // Reads the size on the form's UI thread. Failures, such as a form that was
                     // already disposed, give a zero size.
-                    return (Vector2)(Form.InvokeRequired ? (Vector2)Form.Invoke(new Func<Vector2>(() => (Vector2)Form.ClientSize)) : (Vector2)Form.ClientSize);
+                    return Form.InvokeRequired ? (Vector2)Form.Invoke(new Func<Vector2>(() => (Vector2)Form.ClientSize)) : (Vector2)Form.ClientSize;
                 }
                 catch
                 {

@@ -145,25 +145,25 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
             font.BeginDraw();
             // The layout box has no practical limit, so the text is measured without wrapping into
             // that area. Each character is one measured range; GDI+ takes at most 32 ranges a call.
-            var p = new System.Collections.Generic.List<Region>();
+            var regions = new System.Collections.Generic.List<Region>();
             for (int start = 0; start < s.Length; start += 32)
             {
                 using (var format = new StringFormat(StringFormat.GenericDefault))
                 {
                     format.SetMeasurableCharacterRanges(Enumerable.Range(start, Math.Min(32, s.Length - start)).Select(c => new CharacterRange(c, 1)).ToArray());
-                    p.AddRange(graphics.MeasureCharacterRanges(s, (font as GdiFont).font, new RectangleF(0, 0, Single.MaxValue, Single.MaxValue), format));
+                    regions.AddRange(graphics.MeasureCharacterRanges(s, (font as GdiFont).font, new RectangleF(0, 0, Single.MaxValue, Single.MaxValue), format));
                 }
             }
             font.EndDraw();
-            TextInfo[] r = new TextInfo[p.Count];
+            TextInfo[] infos = new TextInfo[regions.Count];
             int lineIndex = 0;
             float oldTop = 0;
             float totalWidth = 0;
-            for (int i = 0; i < p.Count; i++)
+            for (int i = 0; i < regions.Count; i++)
             {
                 // A character is taken to start a new line when its top is lower than the previous
                 // top. Line indices start at 0.
-                RectangleF rect = p[i].GetBounds(graphics);
+                RectangleF rect = regions[i].GetBounds(graphics);
                 if (i == 0)
                     oldTop = rect.Top;
                 else
@@ -180,9 +180,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.GDIplus
                 inf.Text = s[i];
                 inf.TotalWidth = totalWidth;
                 inf.Width = rect.Width;
-                r[i] = inf;
+                infos[i] = inf;
             }
-            return r;
+            return infos;
         }
     }
 }
