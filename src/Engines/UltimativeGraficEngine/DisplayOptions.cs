@@ -208,9 +208,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
 			// Case-insensitive lookup by name, which needs an assembly-qualified name for types
 			// outside this assembly and mscorlib; the scans below compare FullName
 			// case-sensitively.
-			Type cp = Type.GetType(name, false, true);
-			if (cp != null)
-				return cp;
+			Type type = Type.GetType(name, false, true);
+			if (type != null)
+				return type;
 			Assembly a;
 			if (assemblyFile != "")
 			{
@@ -228,10 +228,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
 			}
 			// Last resort: every assembly already loaded into the AppDomain, searched in load
 			// order, with the first FullName match winning.
-			Assembly[] aa = AppDomain.CurrentDomain.GetAssemblies();
-			foreach (Assembly a2 in aa)
+			foreach (Assembly loaded in AppDomain.CurrentDomain.GetAssemblies())
 			{
-				foreach (Type c in a2.GetTypes())
+				foreach (Type c in loaded.GetTypes())
 				{
 					if (c.FullName == name)
 						return c;

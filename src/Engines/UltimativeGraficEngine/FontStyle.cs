@@ -185,25 +185,25 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
 	{
 		public override object SetData(string prefix, OptionsSearchCollection group, object data)
 		{
-			FontStyle es = data as FontStyle;
+			FontStyle fs = data as FontStyle;
 			OptionsKey ok = group.FindName(prefix + "Color");
 			if (ok != null)
-				es.Color = Loading.NormalCellLoader.LoadColor(ok.GetString());
+				fs.Color = Loading.NormalCellLoader.LoadColor(ok.GetString());
 			ok = group.FindName(prefix + "ColorPin");
 			if (ok != null)
-				es.ColorPin = Loading.NormalCellLoader.CreateSmartPin(ok);
+				fs.ColorPin = Loading.NormalCellLoader.CreateSmartPin(ok);
 
 			ok = group.FindName(prefix + "Size");
 			if (ok != null)
-				es.SetSize(ok.GetFloat());
+				fs.SetSize(ok.GetFloat());
 			ok = group.FindName(prefix + "Horz");
 			if (ok != null)
-				es.HorizontalAlligment = ok.GetEnum<HorizontalAlligment>();
+				fs.HorizontalAlligment = ok.GetEnum<HorizontalAlligment>();
 			ok = group.FindName(prefix + "Vert");
 			if (ok != null)
-				es.VerticalAlligment = ok.GetEnum<VerticalAlligment>();
+				fs.VerticalAlligment = ok.GetEnum<VerticalAlligment>();
 
-			return es;
+			return fs;
 		}
 	}
 }

@@ -59,11 +59,10 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine
         internal void DoDraw(Graphic.Graphics g)
         {
             if (!Visible) return;
-            Cell[] _list = Cells.ToArray();
-            foreach (Cell b in _list)
+            foreach (Cell cell in Cells.ToArray())
             {
-                b.MakeAbsolute(MainGraphic.Display.Size);
-                b.DoDraw(g);
+                cell.MakeAbsolute(MainGraphic.Display.Size);
+                cell.DoDraw(g);
             }
         }
         internal bool MouseEvent(MouseEvents me, Point Location, Cell asked)
