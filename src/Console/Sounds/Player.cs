@@ -15,7 +15,6 @@ using System.Threading;
 using System.IO;
 using UseFullFunctions.Sounds.WaveGenerator;
 using UseFullFunctions.Sounds;
-using UseFullFunctions.Console.PlayMusic;
 using UseFullFunctions.Console.ExtendedConsole;
 using UseFullFunctions.Console.ExtendedConsole.Out;
 
