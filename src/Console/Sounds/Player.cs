@@ -63,7 +63,6 @@ namespace UseFullFunctions.Console.Sounds
                 {
                     Note n = t[i][j];
                     Note = j;
-                    int length = Play.Option.ComputeNoteLength(n.Length);
 
                     // The screen is drawn before the note plays, so it shows the note currently
                     // sounding.

@@ -160,8 +160,7 @@ namespace UseFullFunctions.Controls.Digits
                 {
                     // Only the first character is converted: for "AB" the viewer shows the flags
                     // for 'A', while the full text stays in Text but is not drawn.
-                    Digit digit = converter.Convert(Text[0]);
-                    this.Digit = digit;
+                    this.Digit = converter.Convert(Text[0]);
                 }else
                     this.Digit = UseFullFunctions.Controls.Digits.Digit.None;
 
