@@ -67,7 +67,7 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
                 //заголовок
                 bw.Write("PatternList");
                 //версия файла
-                bw.Write((Int32)0);
+                bw.Write(0);
                 //Графы, упорядоченные по названию и числу точек
                 var patterns = CheckPatterns.ToList();
                 // Sorting a copy orders the file by name, then by point count, without reordering
@@ -79,7 +79,7 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
                     return g1.Nodes.Count.CompareTo(g2.Nodes.Count);
                 });
                 // Число графов:
-                bw.Write((Int32)patterns.Count);
+                bw.Write(patterns.Count);
                 //Перебор по представлению графиков
                 foreach (var graph in patterns)
                 {
@@ -207,18 +207,15 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
                 // At most four rows are drawn, at y 20, 40, 60 and 80, each holding the summed
                 // score, its share of SumScore as a percentage and the name; with scores 3 and 1,
                 // SumScore is 4 and the first row shows 75%.
-                var matching = this.Matching;
-                double SumScore = this.SumScore;
 				//Высвечивание 4 лучших соотвествий 
                 
                 using (Font font = new Font("Arial", 8))
-                    for (int i = 0; i < (matching.Count > 4 ? 4 : matching.Count); i++)
-                        g.DrawString(matching[i].Item2 + " (" + ((double)matching[i].Item2 / SumScore).ToString("#0,#%") +") | "+ matching[i].Item1, font, Brushes.Red, 10, 20 * (i + 1));
+                    for (int i = 0; i < (Matching.Count > 4 ? 4 : Matching.Count); i++)
+                        g.DrawString(Matching[i].Item2 + " (" + (Matching[i].Item2 / SumScore).ToString("#0,#%") +") | "+ Matching[i].Item1, font, Brushes.Red, 10, 20 * (i + 1));
                 // Matching[0] is the best match because ProcessData sorts in descending order; it
                 // is repeated below the rows in a larger font at y 120.
-                string n = matching[0].Item1;
                 using (Font font = new Font("Arial", 12))
-                    g.DrawString(n, font, Brushes.Red, 10, 120);
+                    g.DrawString(Matching[0].Item1, font, Brushes.Red, 10, 120);
             }
 
             // ViewText is drawn in the top-left corner on every call, even before any recognition.

@@ -156,8 +156,7 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
 						}
 						Node l = testc.Nodes[(n + i)],
 							p = origpattern.Nodes[n];
-						double tns = l.Resemblance(p);
-						rsm *= tns;
+						rsm *= l.Resemblance(p);
 					}
 					if (rsm > max)
 						max = rsm;
@@ -178,8 +177,7 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
 						}
 						// Here the pattern is longer, so the pattern index wraps around while the
 						// test is read from its start.
-						double tns = pattc.Nodes[(n + i) % (pattc.Nodes.Count)].Resemblance(origtest.Nodes[n % (origtest.Nodes.Count)]);
-						rsm *= tns;
+						rsm *= pattc.Nodes[(n + i) % (pattc.Nodes.Count)].Resemblance(origtest.Nodes[n % (origtest.Nodes.Count)]);
 					}
 					if (rsm > max)
 						max = rsm;
@@ -207,8 +205,7 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
 							rsm *= 0.5;
 							continue;
 						}
-						double tns = testc.Nodes[(n + i) % (testc.Nodes.Count)].Resemblance(origpattern.Nodes[n % (origpattern.Nodes.Count)]);
-						rsm *= tns;
+						rsm *= testc.Nodes[(n + i) % (testc.Nodes.Count)].Resemblance(origpattern.Nodes[n % (origpattern.Nodes.Count)]);
 					}
 					if (rsm > max)
 						max = rsm;
@@ -227,8 +224,7 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
 							rsm *= 0.5;
 							continue;
 						}
-						double tns = pattc.Nodes[(n + i) % (pattc.Nodes.Count)].Resemblance(origtest.Nodes[n % (origtest.Nodes.Count)]);
-						rsm *= tns;
+						rsm *= pattc.Nodes[(n + i) % (pattc.Nodes.Count)].Resemblance(origtest.Nodes[n % (origtest.Nodes.Count)]);
 					}
 					if (rsm > max)
 						max = rsm;
@@ -315,13 +311,11 @@ namespace UseFullFunctions.Controls.MouseDrawingMuster
 		/// </summary>
 		public Single AddTensity(Vector2 v)
 		{
-			Single rsm = 0f;
 			if (Nodes.Count == 0)
 				return 1f;
 			Vector2 diff = v - Nodes[Nodes.Count - 1].Position;
 			Single dist = diff.Abs();
-			rsm = Math.Min(1f, dist / MinDistance);
-			return rsm;
+			return Math.Min(1f, dist / MinDistance);
 		}
 
 		/// <summary>
