@@ -15,7 +15,6 @@ using System.Threading;
 using System.IO;
 using UseFullFunctions.Sounds.WaveGenerator;
 using UseFullFunctions.Sounds;
-using UseFullFunctions.Console.PlayMusic;
 using UseFullFunctions.Console.ExtendedConsole;
 using UseFullFunctions.Console.ExtendedConsole.Out;
 
@@ -64,7 +63,6 @@ namespace UseFullFunctions.Console.Sounds
                 {
                     Note n = t[i][j];
                     Note = j;
-                    int length = Play.Option.ComputeNoteLength(n.Length);
 
                     // The screen is drawn before the note plays, so it shows the note currently
                     // sounding.
