@@ -65,7 +65,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
         {
             // The caller's transform is stored here and restored at the end, so the scaling never
             // leaks out of this holder.
-            var t1 = g.Transform.StoreTransform();
+            var callerTransform = g.Transform.StoreTransform();
 
             g.Transform.TranslateTransform(vo.Location.X, vo.Location.Y);
             g.Transform.ScaleTransform(vo.Size.Width / vo.PortSize.Width, vo.Size.Height / vo.PortSize.Height);
@@ -73,10 +73,10 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
 
             // Each element starts again from this port transform, which keeps one element's
             // changes to the transform from reaching the next one.
-            var t2 = g.Transform.StoreTransform();
+            var portTransform = g.Transform.StoreTransform();
             for (int i = 0; i < this.Count; i++)
             {
-                g.Transform.ReloadTransform(t2);
+                g.Transform.ReloadTransform(portTransform);
                 // Each AppendClip is paired with the RemoveClip after drawing, so the clip stack
                 // has the same depth after every element.
                 if (this[i].EnableClip)
@@ -87,7 +87,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
                 g.Clip.RemoveClip();
             }
 
-            g.Transform.ReloadTransform(t1);
+            g.Transform.ReloadTransform(callerTransform);
         }
         #endregion
 
@@ -129,13 +129,13 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
 
         internal void Draw(G.Graphics g, RectangleF r)
         {
-            var t2 = g.Transform.StoreTransform();
+            var callerTransform = g.Transform.StoreTransform();
             // Both stored transforms are taken before any change, so each element and the final
             // restore start from the same transform.
-            var t3 = g.Transform.StoreTransform();
+            var elementTransform = g.Transform.StoreTransform();
             for (int i = 0; i < this.Count; i++)
             {
-                g.Transform.ReloadTransform(t3);
+                g.Transform.ReloadTransform(elementTransform);
                 // A clipping element is clipped to the overlap of its own bounds and r; otherwise
                 // it gets r itself.
                 if (this[i].EnableClip)
@@ -146,7 +146,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
                 g.Clip.RemoveClip();
             }
 
-            g.Transform.ReloadTransform(t2);
+            g.Transform.ReloadTransform(callerTransform);
         }
 
         /// <summary>

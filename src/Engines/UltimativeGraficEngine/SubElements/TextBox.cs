@@ -134,10 +134,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
             }
             else
                 Font.Draw(g, _Text, (PointF)((Vector2)Location + offset), (SizeF)((Vector2)Size - offset));
-            var del = EditDelay;
             // The cursor shows during every other EditDelay window. Example: at 640 ms it is
             // visible for 640 ms, then hidden for 640 ms. A delay of 0 would throw here.
-            if (EditMode && Environment.TickCount / del % 2 == 0)
+            if (EditMode && Environment.TickCount / EditDelay % 2 == 0)
             {
                 var si = !MaskChars||ShowPasswordChars ? g.MeasureString(_Text, Font.Font) : new Vector2(_Text.Length*Font.Font.Height,Font.Font.Height);
                 using (var p = MainGraphic.Manager.CreatePen(Font.Color, 1))
@@ -157,15 +156,15 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
 
             // A CheckValidChar handler replaces all built-in checks; the MaxLength check right
             // after still applies in both cases.
-            bool cp = false;
+            bool valid = false;
             if (CheckValidChar != null)
-                cp = CheckValidChar(this, _Text, key);
+                valid = CheckValidChar(this, _Text, key);
             else
-                cp = (MaxLength==0 || MaxLength > _Text.Length)
+                valid = (MaxLength==0 || MaxLength > _Text.Length)
                         && (string.IsNullOrEmpty(SupportedChars) || SupportedChars.Contains(key))
                         && (string.IsNullOrEmpty(IgnoreChars) || !IgnoreChars.Contains(key));
             // A rejected key still returns true, so it is consumed and not passed on.
-            if (!cp)
+            if (!valid)
                 return true;
 
             if (MaxLength != 0 && MaxLength <= _Text.Length)

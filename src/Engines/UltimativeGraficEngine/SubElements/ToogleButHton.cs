@@ -215,16 +215,16 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
 
         void Button_Draw(object Sender, Graphics g)
         {
-            var g1 = Text.ToArray();
-            var g2 = TextPin.ToArray();
+            var texts = Text.ToArray();
+            var pins = TextPin.ToArray();
             // The count of segments drawn is the longer of Text and TextPin; a pin at position i
             // replaces the text there, otherwise the text is used.
-            var max = Math.Max(g1.Length, g2.Length);
+            var max = Math.Max(texts.Length, pins.Length);
             var len = Size.Width / (max);
             for (int i = 0; i < max; i++)
             {
                 (i == SelectedIndex ? GroundS : GroundUS).Draw(g, Location+new SizeF(len*i,0), new SizeF(len,Size.Height));
-                Font.Draw(g, g2.Length<=i?g1[i]:StaticRessources.Strings.GetEntry(g2[i]).Data, Location+new SizeF(len * i, 0), new SizeF(len, Size.Height));
+                Font.Draw(g, pins.Length<=i?texts[i]:StaticRessources.Strings.GetEntry(pins[i]).Data, Location+new SizeF(len * i, 0), new SizeF(len, Size.Height));
             }
             // The border is drawn last so it sits on top of all segment backgrounds.
             Border.Draw(g, Location, Size);
@@ -248,13 +248,13 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
                                         !(osp as OptionsKey).Name.StartsWith("TextPin");
             public override object SetData(string prefix, OptionsSearchCollection group, object data)
             {
-                List<string> smartPins = (List<string>)data;
+                List<string> texts = (List<string>)data;
                 var subGroup = group.GetSearch().Filter(cp, true);
                 // Entries are appended in the order the filter returns them, and the list is not
                 // cleared first.
                 for (int i = 0; i < subGroup.Count; i++)
-                    smartPins.Add((subGroup[i] as OptionsKey).GetString());
-                return smartPins;
+                    texts.Add((subGroup[i] as OptionsKey).GetString());
+                return texts;
             }
         }
 
