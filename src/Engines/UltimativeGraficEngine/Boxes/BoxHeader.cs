@@ -72,13 +72,13 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
 
             // Buttons are laid out right to left; with width 200, gap 5 and one 30 wide button,
             // that button starts at x 165.
-            float i = Size.Width - OffsetBetweenButtons.X;
+            float x = Size.Width - OffsetBetweenButtons.X;
             for (int iterAt = 0; iterAt < Buttons.Count; iterAt++)
             {
-                i -= Buttons[iterAt].Size.Width;
+                x -= Buttons[iterAt].Size.Width;
 
                 var t = g.Transform.StoreTransform();
-                g.Transform.TranslateTransform(i, OffsetBetweenButtons.Y);
+                g.Transform.TranslateTransform(x, OffsetBetweenButtons.Y);
                 // Each button is clipped to its own size so its text cannot spill over its
                 // neighbours.
                 g.Clip.AppendClip(new RectangleF(new PointF(), Buttons[iterAt].Size));
@@ -86,12 +86,12 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
                 g.Clip.RemoveClip();
                 g.Transform.ReloadTransform(t);
 
-                i -= OffsetBetweenButtons.X;
+                x -= OffsetBetweenButtons.X;
             }
 
-            // After the loop, i is where the leftmost button's gap begins, so the title is clipped
+            // After the loop, x is where the leftmost button's gap begins, so the title is clipped
             // off before the buttons.
-            g.Clip.AppendClip(new RectangleF(new PointF(), new SizeF(i, Size.Height)));
+            g.Clip.AppendClip(new RectangleF(new PointF(), new SizeF(x, Size.Height)));
             Titel.Draw(g);
             g.Clip.RemoveClip();
 
@@ -107,20 +107,20 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
             if (!(p.Inner(new RectangleF(new PointF(), Size))))
                 return false;
 
-            float i = Size.Width - OffsetBetweenButtons.X;
+            float x = Size.Width - OffsetBetweenButtons.X;
             for (int iterAt = 0; iterAt < Buttons.Count; iterAt++)
             {
-                i -= Buttons[iterAt].Size.Width;
+                x -= Buttons[iterAt].Size.Width;
 
-                if(p.Inner(new RectangleF(new PointF(i, OffsetBetweenButtons.Y), Buttons[iterAt].Size)))
+                if(p.Inner(new RectangleF(new PointF(x, OffsetBetweenButtons.Y), Buttons[iterAt].Size)))
                 {
                     // The point is made button-local before the button tests it against its own
                     // size.
-                    Buttons[iterAt].MDown(p - new SizeF(i, OffsetBetweenButtons.Y));
+                    Buttons[iterAt].MDown(p - new SizeF(x, OffsetBetweenButtons.Y));
                     return true;
                 }
 
-                i -= OffsetBetweenButtons.X;
+                x -= OffsetBetweenButtons.X;
             }
 
             // A press anywhere in the header counts as handled even when no button was hit, so the
