@@ -138,7 +138,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
         }
 
         /// <summary>
-        /// Makes this Box visible and sets it as main focus of the main <see cref="GraphicsProvider"/>
+        /// Makes this Box visible and sets it as main focus of the main <see cref="Segment"/>
         /// </summary>
         public void Show()
         {
@@ -148,7 +148,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
 
         /// <summary>
         /// This will hide the <see cref="Box"/> by settign the Visible flag of its <see cref="MainLayer"/> to false
-        /// and setting <see cref="GraphicsProvider.ActiveCell"/> to null
+        /// and setting <see cref="Segment.ActiveCell"/> to null
         /// </summary>
         public void Hide()
         {

@@ -19,8 +19,6 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Boxes
         /// </summary>
         public BoxTitelButtonClose() : base()
         {
-            // These settings repeat the parameterless constructor that already ran through this(),
-            // giving the same result.
             Text = "X";
             Ground.SetStyle(CellGroundStyle.SingleColor, Color.Red);
             Border.SetType(BorderStyleType.LinearBound, new BorderStyle.LinearBoundParam(Color.White, 1));

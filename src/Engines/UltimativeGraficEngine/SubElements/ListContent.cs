@@ -9,10 +9,10 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.SubElements
     /// The saved settings are loaded through ListContentSetter, which fills in the sizes, the
     /// offset and the ground.
     /// </summary>
-    [NormalCellSetter(typeof(ListContent.ListContentSetter))]
     /// <summary>
     /// Predstavlja sadržaj liste.
     /// </summary>
+    [NormalCellSetter(typeof(ListContent.ListContentSetter))]
     public class ListContent
     {
         /// <summary>
