@@ -67,7 +67,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
 
         void BGWorkerMethod()
         {
-            var i = new Point(0, 0);
+            var scanStart = new Point(0, 0);
 
             while (!Disposed)
             {
@@ -78,7 +78,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
                 // segments to save while the worker scans it and loads a segment into it.
                 lock (SaveAndDisposeData)
                 {
-                    if (SaveAndDisposeData.Count == 0 && ((AutoUpdateMap && ((i.Y != 4) || UpdatedSegments)) || DoUpdateRealy))
+                    if (SaveAndDisposeData.Count == 0 && ((AutoUpdateMap && ((scanStart.Y != 4) || UpdatedSegments)) || DoUpdateRealy))
                     {
                         if (DoUpdateRealy)
                         {
@@ -92,13 +92,13 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
 
                         if (UpdatedSegments)
                         {
-                            i = new Point(0, 0);
+                            scanStart = new Point(0, 0);
                             UpdatedSegments = false;
                         }
 
-                        // Scan the 4×4 window row by row, with x running fastest, starting at slot i.
+                        // Scan the 4×4 window row by row, with x running fastest, starting at slot scanStart.
                         // When x wraps from 3 to 0, y advances, so the loop ends once y reaches 4.
-                        for (int x = i.X, y = i.Y; y < 4; x = ((x + 1 == 4) ? 0 : x + 1), y += (x == 0) ? 1 : 0)
+                        for (int x = scanStart.X, y = scanStart.Y; y < 4; x = ((x + 1 == 4) ? 0 : x + 1), y += (x == 0) ? 1 : 0)
                         {
                             if (RealMap[x, y] == null)
                             {
@@ -108,7 +108,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
                                 // Resume the next scan at the slot after the empty one. After slot
                                 // (3,3) this gives (0,4), which stops automatic scanning until
                                 // UpdatedSegments is set again.
-                                i = new Point((x + 1 == 4) ? 0 : x + 1, y + ((x + 1 == 4) ? 1 : 0));
+                                scanStart = new Point((x + 1 == 4) ? 0 : x + 1, y + ((x + 1 == 4) ? 1 : 0));
 
                                 break;
                             }
@@ -195,7 +195,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
                 // The dequeued segment is not used further, so this only drains the queue.
                 if (DisposeData.Count > 0)
                 {
-                    var seg = DisposeData.Dequeue();
+                    DisposeData.Dequeue();
                 }
 
                 // Poll more often while saves or disposals are waiting.
@@ -326,7 +326,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
 
                 br = new BinaryReader(ms);
 
-                msd.SetCell(x, y, br.ReadBytes((int)d.ConstantCellDataSize));
+                msd.SetCell(x, y, br.ReadBytes(d.ConstantCellDataSize));
 
                 br.Dispose();
                 bw.Dispose();
@@ -367,11 +367,11 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
             for (int x = 0; x < 4; x++)
                 for (int y = 0; y < 4; y++)
                 {
-                    var t = RealMap[x, y];
+                    var seg = RealMap[x, y];
 
-                    if (t != null)
+                    if (seg != null)
                         lock (SaveData)
-                            SaveData.Enqueue(t);
+                            SaveData.Enqueue(seg);
                 }
         }
 
@@ -404,12 +404,12 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
                         for (int x = 0; x < 4; x++)
                             for (int y = 0; y < 4; y++)
                             {
-                                var t = RealMap[x, y];
+                                var seg = RealMap[x, y];
                                 bool cont = false;
 
                                 for (int x2 = 0, y2 = 0; y2 < 4; x2 = ((x2 + 1 == 4) ? 0 : x2 + 1), y2 += (x2 == 0) ? 1 : 0)
                                 {
-                                    if (uploadtomap[x2, y2] == t)
+                                    if (uploadtomap[x2, y2] == seg)
                                     {
                                         cont = true;
                                         break;
@@ -418,7 +418,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
 
                                 if (cont) continue;
 
-                                SaveAndDisposeData.Enqueue(t);
+                                SaveAndDisposeData.Enqueue(seg);
                             }
 
                         RealMap = uploadtomap;
@@ -564,14 +564,14 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
         /// </summary>
         public MapSegment<T> CreateSegment(int CellDataSize,object Meta,Point Location,Point Slot)
         {
-            var c = new MapSegment<T>(DrawingOptions.SegmentSize);
-            c.ConstantCellDataSize = CellDataSize;
-            c.Meta = Meta;
-            c.Location = Location;
+            var seg = new MapSegment<T>(DrawingOptions.SegmentSize);
+            seg.ConstantCellDataSize = CellDataSize;
+            seg.Meta = Meta;
+            seg.Location = Location;
 
-            RealMap[Slot.X, Slot.Y] = c;
+            RealMap[Slot.X, Slot.Y] = seg;
 
-            return c;
+            return seg;
         }
 
         public MapDrawingOptions DrawingOptions { get; private set; }

@@ -60,29 +60,29 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
         {
             add
             {
-                DrawingHandle DC = this.DrawMethod;
+                DrawingHandle current = this.DrawMethod;
                 DrawingHandle assumed;
                 do
                 {
-                    assumed = DC;
-                    DrawingHandle value2 = (DrawingHandle)Delegate.Combine(assumed, value);
-                    DC = System.Threading.Interlocked.CompareExchange<DrawingHandle>(
-                    ref this.DrawMethod, value2, assumed);
+                    assumed = current;
+                    DrawingHandle combined = (DrawingHandle)Delegate.Combine(assumed, value);
+                    current = System.Threading.Interlocked.CompareExchange<DrawingHandle>(
+                    ref this.DrawMethod, combined, assumed);
                 }
-                while ((object)DC != (object)assumed);
+                while ((object)current != (object)assumed);
             }
             remove
             {
-                DrawingHandle DC = this.DrawMethod;
+                DrawingHandle current = this.DrawMethod;
                 DrawingHandle assumed;
                 do
                 {
-                    assumed = DC;
-                    DrawingHandle value2 = (DrawingHandle)Delegate.Remove(assumed, value);
-                    DC = System.Threading.Interlocked.CompareExchange<DrawingHandle>(
-                    ref this.DrawMethod, value2, assumed);
+                    assumed = current;
+                    DrawingHandle remaining = (DrawingHandle)Delegate.Remove(assumed, value);
+                    current = System.Threading.Interlocked.CompareExchange<DrawingHandle>(
+                    ref this.DrawMethod, remaining, assumed);
                 }
-                while ((object)DC != (object)assumed);
+                while ((object)current != (object)assumed);
             }
         }
 
