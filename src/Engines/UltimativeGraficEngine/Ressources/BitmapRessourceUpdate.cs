@@ -1,21 +1,21 @@
 using System;
-using IGraphics=UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.Image;
+using Image=UseFullFunctions.Engines.UltimativeGraficEngine.Graphic.Image;
 
 namespace UseFullFunctions.Engines.UltimativeGraficEngine.Ressources
 {
     /// <summary>
     /// Updater for image slots; subclasses decide validity and reloading.
     /// </summary>
-    public abstract class BitmapRessourceUpdate : RessourceUpdater<IGraphics>
+    public abstract class BitmapRessourceUpdate : RessourceUpdater<Image>
     {
-        public abstract bool IsValid(Ressources.RessourceSlot<IGraphics> slot);
+        public abstract bool IsValid(Ressources.RessourceSlot<Image> slot);
 
         public abstract void Validate(Ressources.RessourceSlot<Graphic.Image> slot);
 
         /// <summary>
         /// Loads an image from a file path through the main graphics manager.
         /// </summary>
-        public IGraphics Convert(string path)
+        public Image Convert(string path)
         {
             return MainGraphic.Manager.CreateImage(path);
         }

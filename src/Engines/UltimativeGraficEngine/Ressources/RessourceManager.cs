@@ -48,19 +48,19 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Ressources
             if (!Ressources.ContainsKey(id1))
                 Ressources.Add(id1, new Dictionary<int, RessourceSlot<T>>());
 
-            RessourceSlot<T> c = new RessourceSlot<T>();
-            c.ID1 = id1;
-            c.ID2 = id2;
-            c.Data = Data;
-            c.Version = Version;
-            c.Invalid = false;
-            c.Updater = DefaultUpdater;
+            RessourceSlot<T> slot = new RessourceSlot<T>();
+            slot.ID1 = id1;
+            slot.ID2 = id2;
+            slot.Data = Data;
+            slot.Version = Version;
+            slot.Invalid = false;
+            slot.Updater = DefaultUpdater;
 
-            Ressources[id1].Add(id2, c);
+            Ressources[id1].Add(id2, slot);
 
             ressourceCount++;
 
-            return c;
+            return slot;
         }
 
         public RessourceSlot<T> AddEntry(SmartPin pin, T Data, ulong Version)
@@ -78,17 +78,17 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Ressources
             if (!Ressources.ContainsKey(id1))
                 Ressources.Add(id1, new Dictionary<int, RessourceSlot<T>>());
 
-            RessourceSlot<T> c = new RessourceSlot<T>();
-            c.ID1 = id1;
-            c.ID2 = id2;
-            c.Updater = DefaultUpdater;
-            DefaultUpdater.Validate(c);
+            RessourceSlot<T> slot = new RessourceSlot<T>();
+            slot.ID1 = id1;
+            slot.ID2 = id2;
+            slot.Updater = DefaultUpdater;
+            DefaultUpdater.Validate(slot);
 
-            Ressources[id1].Add(id2, c);
+            Ressources[id1].Add(id2, slot);
 
             ressourceCount++;
 
-            return c;
+            return slot;
         }
         
         public RessourceSlot<T> AddEntry(SmartPin pin)
@@ -104,12 +104,12 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Ressources
         {
             if (ExistsEntry(id1, id2))
             {
-                RessourceSlot<T> c = GetEntry(id1, id2);
-                c.Destroy();
-                c.Data = Data;
-                c.Invalid = false;
-                c.Version = Version;
-                return c;
+                RessourceSlot<T> slot = GetEntry(id1, id2);
+                slot.Destroy();
+                slot.Data = Data;
+                slot.Invalid = false;
+                slot.Version = Version;
+                return slot;
             }
             return AddEntry(id1, id2, Data, Version);
         }
@@ -140,9 +140,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Ressources
         {
             if (!ExistsEntry(id1, id2))
             {
-                RessourceSlot<T> c = AddEntry(id1, id2);
-                DefaultUpdater.Validate(c);
-                return c;
+                RessourceSlot<T> slot = AddEntry(id1, id2);
+                DefaultUpdater.Validate(slot);
+                return slot;
             }
 
             return Ressources[id1][id2];
@@ -150,8 +150,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Ressources
 
         public RessourceSlot<T> GetEntry(SmartPin pin)
         {
-            RessourceSlot<T> d = GetEntry(pin.Id1, pin.Id2);
-            return d;
+            return GetEntry(pin.Id1, pin.Id2);
         }
 
         /// <summary>

@@ -32,10 +32,10 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Ressources
         {
             get
             {
-                List<byte> b = new List<byte>();
-                b.AddRange(BitConverter.GetBytes(id1));
-                b.AddRange(BitConverter.GetBytes(id2));
-                return BitConverter.ToUInt64(b.ToArray(), 0);
+                List<byte> bytes = new List<byte>();
+                bytes.AddRange(BitConverter.GetBytes(id1));
+                bytes.AddRange(BitConverter.GetBytes(id2));
+                return BitConverter.ToUInt64(bytes.ToArray(), 0);
             }
         }
 
@@ -47,9 +47,9 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Ressources
 
         public SmartPin(ulong longId)
         {
-            byte[] b = BitConverter.GetBytes(longId);
-            id1 = BitConverter.ToInt32(b, 0);
-            id2 = BitConverter.ToInt32(b, 4);
+            byte[] bytes = BitConverter.GetBytes(longId);
+            id1 = BitConverter.ToInt32(bytes, 0);
+            id2 = BitConverter.ToInt32(bytes, 4);
         }
     }
 }
