@@ -10,20 +10,20 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Loading
         public LanguageData Load(string filePath)
         {
             LanguageData done = new LanguageData();
-            OptionsLoader orl = new OptionsLoader(filePath, false);
-            done.LanguageKey = orl.Groups[0].Options.GetString("LanguageKey", "unknown");
-            done.LanguageName = orl.Groups[0].Options.GetString("LanguageName", "Unknown Language");
-            OptionsGroupSearchCollection groups = orl.Groups.GetSearch().FilterName("Lang", true);
+            OptionsLoader file = new OptionsLoader(filePath, false);
+            done.LanguageKey = file.Groups[0].Options.GetString("LanguageKey", "unknown");
+            done.LanguageName = file.Groups[0].Options.GetString("LanguageName", "Unknown Language");
+            OptionsGroupSearchCollection groups = file.Groups.GetSearch().FilterName("Lang", true);
             foreach (OptionsGroup current in groups)
             {
                 OptionsSearchCollection coll = current.Options.GetSearch().FilterKeys(true);
                 foreach (OptionsStreamPart part in coll)
                 {
-                    OptionsKey k = part as OptionsKey;
+                    OptionsKey key = part as OptionsKey;
                     SmartPin pin = null;
                     try
                     {
-                        pin = CreateSmartPin(k.Name);
+                        pin = CreateSmartPin(key.Name);
                     }
                     catch
                     {
@@ -33,11 +33,11 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Loading
                         done.LanguageStrings.Add(pin.Id1, new Dictionary<int, string>());
                     Dictionary<int, string> dict = done.LanguageStrings[pin.Id1];
                     if (dict.ContainsKey(pin.Id2))
-                        dict[pin.Id2] = k.GetString();
+                        dict[pin.Id2] = key.GetString();
                     else
-                        dict.Add(pin.Id2, k.GetString());
+                        dict.Add(pin.Id2, key.GetString());
                     // The text pins of the sub elements read the loaded language from this store.
-                    StaticRessources.Strings.AddOrSetEntry(pin, k.GetString(), 0);
+                    StaticRessources.Strings.AddOrSetEntry(pin, key.GetString(), 0);
                 }
             }
             return done;
