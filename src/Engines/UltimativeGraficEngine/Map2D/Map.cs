@@ -117,7 +117,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
                         if (nullfound)
                         {
                             bool setnearchunk = false;
-                            bool loadappunk = false;
+                            bool loadedchunk = false;
 
                             for (int x = 0, y = 0; y < 4; x = ((x + 1 == 4) ? 0 : x + 1), y += (x == 0) ? 1 : 0)
                             {
@@ -140,7 +140,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
                                         {
 
                                         }
-                                        loadappunk = true;
+                                        loadedchunk = true;
                                     }
 
                                     setnearchunk = true;
@@ -162,7 +162,7 @@ namespace UseFullFunctions.Engines.UltimativeGraficEngine.Map2D
                                     {
 
                                     }
-                                    loadappunk = true;
+                                    loadedchunk = true;
                                 }
 
                             // Skipping the queue work here means loading empty slots takes priority
